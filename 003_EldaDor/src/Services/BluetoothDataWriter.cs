@@ -1,0 +1,61 @@
+using System;
+using DataModel;
+using DataModel.Ble;
+using DataModel.Json;
+using EldaDor.Interfaces;
+using EldaDor.Models;
+using Plugin.BLE.Abstractions.Contracts;
+
+namespace EldaDor.Services
+{
+    /// <summary>
+    /// Writes configuration to a sensor, but only after reading it back and confirming it is still
+    /// in delivery condition.
+    /// </summary>
+    internal class BluetoothDataWriter : BluetoothBaseWriter
+    {
+
+        private readonly SensorType _sensorType;
+        private readonly ISensorData _sensorData;
+
+        public BluetoothDataWriter(IDevice device, string sensorId, SensorType sensorType, ISensorData sensorData) : base(device, sensorId)
+        {
+            this._sensorType = sensorType;
+            this._sensorData = sensorData;
+        }
+
+        protected override void StartActivity()
+        {
+            this.BluetoothGattRxTx.WriteConfigurationStart(this.TransmitCancellationTokenSource);
+        }
+
+        /// <summary>
+        /// Get called when the sensor data was read successfully before the write operation.
+        /// </summary>
+        protected override async void BleGattRxTxOnSuccess(byte[] readPayloadBytes)
+        {
+            var sensorModel = new GlogSensorModel(this._sensorType, readPayloadBytes, true);
+            // A sensor already configured is never overwritten; the job ends as NotAllowed without
+            // writing.
+            if (sensorModel.IsInDeliveryCondition == false)
+            {
+                this.FinishWriteJob(GattRxTxWriteResult.NotAllowed);
+                return;
+            }
+
+            //Write sensor data
+            var result = await this.BluetoothGattRxTx.WriteConfigurationPayloadAsync(this._sensorData);
+            // Usage is recorded only when the write succeeded, so failed attempts leave no
+            // database entry.
+            if (result)
+            {
+                //Add usage data to the database
+                var dataService = App.GetService<IDataService>();
+                dataService.InsertUsage(this._sensorType, this._sensorData);
+            }
+
+            this.FinishWriteJob(result ? GattRxTxWriteResult.Success : GattRxTxWriteResult.WriteError);
+        }
+
+    }
+}
