@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
@@ -54,6 +55,11 @@ namespace CommonExtension
                 pos += array.Length;
             }
             return buffer;
+        }
+
+        public static byte[] Concat(this IEnumerable<byte[]> byteArrays)
+        {
+            return Concat(byteArrays.ToArray());
         }
     }
 }

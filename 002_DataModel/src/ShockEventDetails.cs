@@ -52,7 +52,7 @@ namespace DataModel
 
       EN60721Classification = classification;
       // Exceedance flags are shown only when a standard class is chosen.
-      ShowEN60721Events = classification != EN60721Class.NotClassified;
+      ShowEN60721Events = classification != EN60721Class.ClassificationNone;
 
       // PeakIndex doubles as a bit set of result flags; each axis is tested separately and forced
       // false when not classified.

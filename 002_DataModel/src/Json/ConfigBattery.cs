@@ -8,7 +8,7 @@ namespace DataModel.Json
   /// Battery settings as sent or read in JSON; every field is nullable so absent values stay
   /// absent.
   /// </summary>
-  internal class ConfigBattery
+  public class ConfigBattery
   {
     /// <summary>
     /// Parameterless constructor is the one Newtonsoft.Json uses to deserialize.

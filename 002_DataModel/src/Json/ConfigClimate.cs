@@ -7,7 +7,7 @@ namespace DataModel.Json
     /// Climate settings record that serializes through Newtonsoft.Json and prints one indented
     /// "Name: value" line per field for diagnostics.
     /// </summary>
-    internal class ConfigClimate
+    public class ConfigClimate
     {
         /// <summary>
         /// Parameterless constructor used on deserialization; every property is filled by its

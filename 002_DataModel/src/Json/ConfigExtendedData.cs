@@ -7,7 +7,7 @@ namespace DataModel.Json
     /// Extended operational settings; every field is nullable, so only what a source supplied gets
     /// serialized as a value.
     /// </summary>
-    internal class ConfigExtendedData
+    public class ConfigExtendedData
     {
         [JsonConstructor]
         public ConfigExtendedData() { }

@@ -9,7 +9,7 @@ namespace DataModel.Json
     /// Device identity and task settings; property names are lower case as written, so they are
     /// also the JSON keys.
     /// </summary>
-    internal class ConfigInfo
+    public class ConfigInfo
     {
         [JsonConstructor]
         public ConfigInfo() { }

@@ -7,7 +7,7 @@ namespace DataModel.Json
     /// <summary>
     /// Shock sensor settings; datarate, duration and threshold are non-nullable and always printed.
     /// </summary>
-    internal class ConfigShock
+    public class ConfigShock
     {
         [JsonConstructor]
         public ConfigShock() { }

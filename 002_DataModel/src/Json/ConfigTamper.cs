@@ -8,7 +8,7 @@ namespace DataModel.Json
     /// <summary>
     /// Light tamper settings; the JSON field names do not match their use when built from PINs.
     /// </summary>
-    internal class ConfigTamper
+    public class ConfigTamper
     {
         [JsonConstructor]
         public ConfigTamper() { }

@@ -7,7 +7,7 @@ namespace DataModel.Json
     /// <summary>
     /// Temperature settings; "kalibration" spellings are the JSON keys and must stay as written.
     /// </summary>
-    internal class ConfigTemperature
+    public class ConfigTemperature
     {
         [JsonConstructor]
         public ConfigTemperature() { }

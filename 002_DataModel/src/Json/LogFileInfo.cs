@@ -7,7 +7,7 @@ namespace DataModel.Json
     /// <summary>
     /// Log file state; built only from device data, so there is no constructor for writing.
     /// </summary>
-    internal class LogFileInfo
+    public class LogFileInfo
     {
         [JsonConstructor]
         public LogFileInfo() { }

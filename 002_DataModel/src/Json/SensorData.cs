@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CommonExtension;
 using DataModel.Enums;
 using DataModel.Glog;
 using DataModel.Interfaces;
@@ -222,7 +223,7 @@ namespace DataModel.Json
         {
             if (shockEventDetails == null) return;
 
-            ShockEventDetails = (ShockEventDetails?.Union(shockEventDetails)) ?? shockEventDetails;
+            ShockEventDetails = ((ShockEventDetails?.Union(shockEventDetails)) ?? shockEventDetails).Ordered();
             ShockEventDetails = ShockEventDetails.Ordered();
 
             HasShockDetails = ShockEventDetails?.Any(item => item.timeStamp.HasValue) ?? false;
@@ -242,7 +243,7 @@ namespace DataModel.Json
         {
             if (logfileShockAndAlive == null) return;
 
-            LogfileShockAndAlive = (LogfileShockAndAlive?.Union(logfileShockAndAlive)) ?? logfileShockAndAlive;
+            LogfileShockAndAlive = ((LogfileShockAndAlive?.Union(logfileShockAndAlive)) ?? logfileShockAndAlive).Ordered();
             LogfileShockAndAlive = LogfileShockAndAlive.Ordered();
 
             SplitLogfileShockAndAlive();
@@ -274,7 +275,7 @@ namespace DataModel.Json
             if (!SensorTypes.SupportsTemperatureFeature(SensorType)) return;
             if (logfileTemperature == null) return;
 
-            LogfileTemperature = (LogfileTemperature?.Union(logfileTemperature)) ?? logfileTemperature;
+            LogfileTemperature = ((LogfileTemperature?.Union(logfileTemperature)) ?? logfileTemperature).Ordered();
             LogfileTemperature = LogfileTemperature.Ordered();
 
             HasTemperatureEvents = LogfileTemperature?.Any() ?? false;
@@ -293,7 +294,7 @@ namespace DataModel.Json
         {
             if (logfileBattery == null) return;
 
-            LogfileBattery = (LogfileBattery?.Union(logfileBattery)) ?? logfileBattery;
+            LogfileBattery = ((LogfileBattery?.Union(logfileBattery)) ?? logfileBattery).Ordered();
             LogfileBattery = LogfileBattery.Ordered();
 
             BatteryEventsCount = LogfileBattery?.Count ?? 0;
@@ -311,7 +312,7 @@ namespace DataModel.Json
         {
             if (logfileTamper == null) return;
 
-            LogfileTamper = (LogfileTamper?.Union(logfileTamper)) ?? logfileTamper;
+            LogfileTamper = ((LogfileTamper?.Union(logfileTamper)) ?? logfileTamper).Ordered();
             LogfileTamper = LogfileTamper.Ordered();
 
             TamperEventsCount = LogfileTamper?.Count ?? 0;
@@ -339,7 +340,7 @@ namespace DataModel.Json
             if (!SensorTypes.SupportsClimateFeature(SensorType)) return;
             if (logfileEnvironmentalCondition == null) return;
 
-            LogfileEnvironmentalCondition = ((LogfileEnvironmentalCondition?.Union(logfileEnvironmentalCondition)) ?? logfileEnvironmentalCondition);
+            LogfileEnvironmentalCondition = ((LogfileEnvironmentalCondition?.Union(logfileEnvironmentalCondition)) ?? logfileEnvironmentalCondition).Ordered();
             LogfileEnvironmentalCondition = LogfileEnvironmentalCondition.Ordered();
 
             HasEnvironmentalConditions = LogfileEnvironmentalCondition?.Any() ?? false;
@@ -364,7 +365,7 @@ namespace DataModel.Json
         {
             if (locations == null) return;
 
-            Locations = (Locations?.Union(locations)) ?? locations;
+            Locations = ((Locations?.Union(locations)) ?? locations).Ordered();
             Locations = Locations.Ordered();
 
             LocationsCount = Locations?.Count ?? 0;

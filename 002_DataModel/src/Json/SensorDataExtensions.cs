@@ -1,9 +1,7 @@
 using CommonExtension;
 using DataModel.Extension;
 using DataModel.Glog;
-using DataModel.Helper;
 using DataModel.Interfaces;
-using DataModel.Interfaces.Interfaces;
 using System;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using CommonExtension;
 using DataModel.Enums;
 using DataModel.Interfaces;
-using DataModel.Interfaces.Interfaces;
 using System;
 
 namespace DataModel.Json

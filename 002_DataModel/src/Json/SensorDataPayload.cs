@@ -1,7 +1,6 @@
 using CommonExtension;
 using DataModel.Extension;
 using DataModel.Glog;
-using DataModel.Interfaces.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -45,12 +44,12 @@ namespace DataModel.Json
          var shock = new GlogShock(sensorData.Shock, allProperties).WriteStruct();
          var battery = new GlogBattery(sensorData.Battery, allProperties).WriteStruct();
          var tamper = new GlogTamper(sensorData.Tamper, allProperties).WriteStruct();
-         var crc = new GlogCrcAndRelease(sensorData.Info.FirmwareRelease).WriteStruct();
+         var crc = new GlogCrcAndRelease(sensorData.Info.FirmwareRelease);
          if (!sensorData.SensorType.HasExtendedConfigData())
          {
             var temperature = new GlogTemperature(sensorData.Temperature, allProperties).WriteStruct();
             // The order of the parts here is the device layout and must not change.
-            return new[] { info, shock, temperature, battery, tamper, crc }.Concat();
+            return crc.AppendTo(new[] { info, shock, temperature, battery, tamper }.Concat());
          }
          else
          {
@@ -59,7 +58,7 @@ namespace DataModel.Json
             // sits, followed by the extended block.
             var temperatureDummy = new byte[1];// replaced by ext data if battery exists (backward compatibility)
             var extData00 = new GlogExtData00(sensorData.ExtendedData, allProperties).WriteStruct();
-            return new[] { info, shock, climate, battery, tamper, temperatureDummy, extData00, crc }.Concat();
+            return crc.AppendTo(new[] { info, shock, climate, battery, tamper, temperatureDummy, extData00 }.Concat());
          }
       }
 

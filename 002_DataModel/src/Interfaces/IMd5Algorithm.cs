@@ -1,0 +1,7 @@
+namespace DataModel.Interfaces
+{
+  public interface IMd5Algorithm
+  {
+    string ComputeMagicNumber(byte[] payload);
+  }
+}
