@@ -3,14 +3,17 @@ namespace EldaDor
     using CommunityToolkit.Mvvm.DependencyInjection;
     using CommonExtension;
     using DataModel.Interfaces;
+    using EldaDor.Helpers;
     using EldaDor.Interfaces;
     using EldaDor.Jobs;
     using EldaDor.PlatformInterfaces;
+    using ILocalize = EldaDor.PlatformInterfaces.ILocalize;
     using EldaDor.Services;
     using EldaDor.ViewModels.Pages;
     using Language;
     using Logging;
     using Microsoft.Extensions.DependencyInjection;
+    using Microsoft.Extensions.DependencyInjection.Extensions;
     using Plugin.BackgroundService;
     using Plugin.BLE;
     using System;
@@ -25,9 +28,17 @@ namespace EldaDor
     /// <summary>
     /// App
     /// </summary>
-    [XamlFilePath("App.xaml")]
     public partial class App : Application, IAppLifetime
     {
+        /// <summary>
+        /// The edition, as the launcher activity passes it; it selects the OEM helper.
+        /// </summary>
+        public enum OemAppType
+        {
+            BelmetecGlog,
+            ZalnefenRolog
+        }
+
         /// <summary>
         /// The cloud upload job
         /// </summary>
@@ -158,6 +169,7 @@ namespace EldaDor
                 serviceCollection.AddSingleton<INfcService, NfcService>();
                 serviceCollection.AddSingleton<ISensorDataService, SensorDataService>();
                 serviceCollection.AddSingleton<IHtmlChartService, HtmlChartService>();
+                serviceCollection.TryAddSingleton<IOemHelper, OemHelperBelmetec>();
                 serviceCollection.AddSingleton<AppShellViewModel>();
                 serviceCollection.AddSingleton<ScanBleViewModel>();
 

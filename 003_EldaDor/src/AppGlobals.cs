@@ -39,7 +39,7 @@ namespace EldaDor
         }
         public static SensorType DefaultSensorType
         {
-            get { return SensorType.G_Log; }
+            get { return SensorType.BelmetecGlog; }
         }
 
         /// <summary>
@@ -49,8 +49,8 @@ namespace EldaDor
         public static string[] NdefRecordTypesAsString { get; } =
             new string[]
             {
-                SensorTypes.GetRecordTypeAsString(SensorType.G_Log),
-                SensorTypes.GetRecordTypeAsString(SensorType.G_Log2)
+                SensorTypes.GetRecordTypeAsString(SensorType.BelmetecGlog),
+                SensorTypes.GetRecordTypeAsString(SensorType.BelmetecGlog2)
             };
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace EldaDor
         /// interface is found over BLE.
         /// </summary>
         public static SensorType[] BleSensorTypes { get; } = 
-            new SensorType[] { SensorType.G_Log2 };
+            new SensorType[] { SensorType.BelmetecGlog2 };
 
         /// <summary>
         /// Fixed demo entries for the history list. These DateTime values are built without a
@@ -73,7 +73,7 @@ namespace EldaDor
                     // HasHumidityEvents. Flags left unset keep whatever HistoryRecord initializes
                     // them to.
                     GuidD = "2d603411-3918-4a56-9e80-aaecf161f4f8",
-                    SensorType = SensorType.G_Log,
+                    SensorType = SensorType.BelmetecGlog,
                     Shipment = "Demo #11-04",
                     ReadUtcTimestamp = new DateTime(2017, 11, 5, 8, 46, 2),
                     HasShockEvents = false,
@@ -83,7 +83,7 @@ namespace EldaDor
                 new EldaDor.Models.HistoryRecord
                 {
                     GuidD = "81ed0ee8-b8e7-4d4b-8467-6d257a324220",
-                    SensorType = SensorType.G_Log,
+                    SensorType = SensorType.BelmetecGlog,
                     Shipment = "Demo G-Log",
                     ReadUtcTimestamp = new DateTime(2020, 1, 22, 14, 46, 43),
                     HasShockEvents = true,
@@ -93,7 +93,7 @@ namespace EldaDor
                 new EldaDor.Models.HistoryRecord
                 {
                     GuidD = "7e9c8295-59ad-488b-a226-9b05edc35973",
-                    SensorType = SensorType.G_Log2,
+                    SensorType = SensorType.BelmetecGlog2,
                     Shipment = "Demo MAL-015",
                     ReadUtcTimestamp = new DateTime(2020, 1, 17, 23, 33, 9),
                     HasShockEvents = true,
@@ -103,7 +103,7 @@ namespace EldaDor
                 new EldaDor.Models.HistoryRecord
                 {
                     GuidD = "aee10e54-c075-4f48-addb-4548814cc7b7",
-                    SensorType = SensorType.G_Log2,
+                    SensorType = SensorType.BelmetecGlog2,
                     Shipment = "Demo G-Log2",
                     ReadUtcTimestamp = new DateTime(2020, 1, 22, 14, 46, 12),
                     HasShockEvents = true,

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Xml;
 using NLog;
 using NLog.Config;
@@ -45,6 +46,14 @@ namespace Logging
         public static void LogInfo<T>(this T source, String message, params Object[] parameters)
         {
             Logging.LogManager.DoLog(source.GetType(), Logging.LogLevel.Info, message.WithParameters(parameters));
+        }
+
+        /// <summary>
+        /// Without a text the calling member's name is logged.
+        /// </summary>
+        public static void LogInfo<T>(this T source, [CallerMemberName] String callerName = "")
+        {
+            Logging.LogManager.DoLog(source.GetType(), Logging.LogLevel.Info, callerName);
         }
 
         public static void LogDebug<T>(this T source, String message, params Object[] parameters)

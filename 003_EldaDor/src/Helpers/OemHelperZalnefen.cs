@@ -20,7 +20,7 @@ namespace EldaDor.Helpers
 
         public string SensorDescription => Strings.OperationLogger;
 
-        public SensorType DefaultSensorType => SensorType.Olog;
+        public SensorType DefaultSensorType => SensorType.ZalnefenRolog;
 
         public string ImpressumHtmlPath => $"EldaDor.Html.Impressum_ZALNEFEN.html";
         
@@ -62,15 +62,15 @@ namespace EldaDor.Helpers
         /// <summary>
         /// This lists the same single type as SensorTypes. Keep both arrays in step.
         /// </summary>
-        public string[] NdefRecordTypesAsString { get; } = { SensorType.Olog.GetRecordTypeAsString() };
+        public string[] NdefRecordTypesAsString { get; } = { SensorType.ZalnefenRolog.GetRecordTypeAsString() };
         
-        public SensorType[] SensorTypes { get; } = { SensorType.Olog };
+        public SensorType[] SensorTypes { get; } = { SensorType.ZalnefenRolog };
         
         /// <summary>
         /// The only demo entry sets both the humidity and the rotational-speed flags.
         /// </summary>
         public HistoryRecord[] DemoHistoryRecords { get; } = {
-            new HistoryRecord{ GuidD = "e3e8af5e-b2f0-4687-8faf-606658429403", SensorType = SensorType.Olog, 
+            new HistoryRecord{ GuidD = "e3e8af5e-b2f0-4687-8faf-606658429403", SensorType = SensorType.ZalnefenRolog, 
                 Shipment = "ROlog Demo", ReadUtcTimestamp = new System.DateTime(2018,12,5,13,2,1),  
                 HasShockEvents = false, HasTemperatureEvents = false, HasHumidityEvents = true, HasRotationalSpeedEvents = true },
         };

@@ -3,5 +3,5 @@ namespace EldaDor.Interfaces
     /// <summary>
     /// Carries no arguments; handlers must look up the current selection themselves.
     /// </summary>
-    public delegate void SelectedRecordChangedDelegate();
+    public delegate void SelectedHistoryRecordVmChangedDelegate();
 }

@@ -1,9 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using DataModel;
 using DataModel.Enums;
 using DataModel.Glog;
 using DataModel.Json;
 
-using Extensions;
 using Logging;
 
 
@@ -130,7 +132,7 @@ public class GlogSensorModel : ISensorDataModel, IStartStopTimestamp
     /// <summary>
     /// Throws if LogfileShockAndAliveEvents has not been set.
     /// </summary>
-    internal IEnumerable<LogShockEvent> LogfileShock => LogfileShockAndAliveEvents.Where(item => item.type == EventType.Shock);
+    internal IEnumerable<LogShockEvent> LogfileShock => LogfileShockAndAliveEvents.Where(item => item.type == EventType.Motion);
 
     internal IEnumerable<LogShockEvent> LogfileAlive => LogfileShockAndAliveEvents.Where(item => item.type == EventType.Alive);
 

@@ -6,7 +6,6 @@ using DataModel.Extension;
 using DataModel.Interfaces;
 using DataModel.Json;
 using EldaDor.Interfaces;
-using EldaDor.Usb.Sensors;
 using EldaDor.ViewModels.Items;
 using Language;
 using Xamarin.Essentials;
@@ -116,7 +115,7 @@ namespace EldaDor.Models
         /// record.
         /// </summary>
         public string GuidD => _glogSensorModel?.GuidD ?? string.Empty;
-        public SensorType SensorType => _glogSensorModel?.SensorType ?? SensorType.UnknownTracker;
+        public SensorType SensorType => _glogSensorModel?.SensorType ?? SensorType.Unknown;
         public bool HasNoEvents => !HasShockEvents && !HasTemperatureEvents && !HasHumidityEvents;
         public bool HasShockEvents => _glogSensorModel?.HasShockEvents ?? false;
         public int ShockEventsCount => _glogSensorModel?.LogfileShockEventsCount ?? 0;
@@ -141,7 +140,7 @@ namespace EldaDor.Models
         /// string.
         /// </summary>
         public string EN60721ClassificationAsText => _glogSensorModel?.EN60721Classification.ToText() ?? string.Empty;
-        public EN60721Class EN60721Classification => _glogSensorModel?.EN60721Classification ?? EN60721Class.Undefined;
+        public EN60721Class EN60721Classification => _glogSensorModel?.EN60721Classification ?? EN60721Class.ClassificationNone;
         public bool EN60721ClassExceeded => _glogSensorModel?.EN60721ClassExceeded ?? false;
         public int EN60721ClassCount => _glogSensorModel?.CountEN60721ClassExceeded ?? 0;
 

@@ -1,5 +1,4 @@
 using System;
-using EldaDor.Usb.Sensors;
 
 namespace EldaDor.Models
 {

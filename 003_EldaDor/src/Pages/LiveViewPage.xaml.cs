@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 using Logging;
 
-using EldaDor.Bluetooth;
 using EldaDor.Services;
 using EldaDor.ViewModels.Items;
 using EldaDor.ViewModels.Pages;

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
-namespace EldaDor.Pages
+namespace EldaDor.Pages.Popup
 {
     /// <summary>
     /// Slides the popup content up from below the page while the base class fades the background.
     /// </summary>
-    class SlideUpAnimation : Rg.Plugins.Popup.Animations.Base.FadeBackgroundAnimation
+    public class SlideUpAnimation : Rg.Plugins.Popup.Animations.Base.FadeBackgroundAnimation
     {
         double _defaultTranslationY;
 

@@ -53,7 +53,7 @@ namespace EldaDor.Services
         {
             this.LogInfo(
                 $"BleGattRxTxOnReadDataSuccess([{this._jobIndex + 1}/{this._jobItemArray.Length}] SensorID='{this._jobItemArray[this._jobIndex].SensorId}')");
-            this._jobItemArray[this._jobIndex].GattRxTxReadResult = GattRxTxReadResult.Success;
+            this._jobItemArray[this._jobIndex].GattRxTxReadResult = GattRxTxReadResult.Successful;
             this._jobItemArray[this._jobIndex].PayloadBytes = payloadBytes;
 
             // Flags are cleared only after a successful read, and before moving on to the next

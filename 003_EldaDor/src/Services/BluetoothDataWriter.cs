@@ -39,7 +39,7 @@ namespace EldaDor.Services
             // writing.
             if (sensorModel.IsInDeliveryCondition == false)
             {
-                this.FinishWriteJob(GattRxTxWriteResult.NotAllowed);
+                this.FinishWriteJob(GattRxTxWriteResult.NotInDeliveryCondition);
                 return;
             }
 
@@ -54,7 +54,7 @@ namespace EldaDor.Services
                 dataService.InsertUsage(this._sensorType, this._sensorData);
             }
 
-            this.FinishWriteJob(result ? GattRxTxWriteResult.Success : GattRxTxWriteResult.WriteError);
+            this.FinishWriteJob(result ? GattRxTxWriteResult.Success : GattRxTxWriteResult.WriteProfile);
         }
 
     }

@@ -6,6 +6,7 @@ using DataModel;
 using EldaDor.Interfaces;
 using EldaDor.Models;
 using EldaDor.PlatformInterfaces;
+using IFileHelper = EldaDor.PlatformInterfaces.IFileHelper;
 using EldaDor.ViewModels.Items;
 using Logging;
 using Xamarin.Forms;

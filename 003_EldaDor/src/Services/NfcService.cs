@@ -1,6 +1,5 @@
 using DataModel;
 using DataModel.Json;
-using DataModel.Model;
 using EldaDor.Helpers;
 using EldaDor.Interfaces;
 using EldaDor.Models;

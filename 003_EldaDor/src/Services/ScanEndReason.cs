@@ -8,5 +8,6 @@ namespace EldaDor.Services
         Cancellation,
         Error,
         Timeout,
+        SensorFound,
     }
 }

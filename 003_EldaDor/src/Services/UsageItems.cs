@@ -4,6 +4,7 @@ using System.Linq;
 using EldaDor.Interfaces;
 using EldaDor.Models;
 using EldaDor.PlatformInterfaces;
+using IFileHelper = EldaDor.PlatformInterfaces.IFileHelper;
 using Logging;
 using Xamarin.Forms;
 

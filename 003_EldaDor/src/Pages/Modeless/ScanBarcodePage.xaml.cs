@@ -25,7 +25,7 @@ namespace EldaDor.Pages.Modeless
             this.LogInfo("ScanBarcodePage()");
             InitializeComponent();
 
-            GoogleVisionBarCodeScanner.Methods.SetSupportBarcodeFormat(GoogleVisionBarCodeScanner.BarcodeFormats.QR_CODE);
+            GoogleVisionBarCodeScanner.Methods.SetSupportBarcodeFormat(GoogleVisionBarCodeScanner.BarcodeFormats.QRCode);
 
             On<iOS>().SetUseSafeArea(true);
 

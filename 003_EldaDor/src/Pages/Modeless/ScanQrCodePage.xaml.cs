@@ -100,7 +100,7 @@ namespace EldaDor.Pages.Modeless
             var permissionHelper = App.GetService<IPermissionHelper>();
             if (await permissionHelper.CheckAndRequestStorageReadAsync() == false)
             {
-                this.LogWarn($"ButtonFileOpenOnClicked() -> Permission '{nameof(permissionHelper.StorageRead)}' not granted");
+                this.LogWarn($"ButtonFileOpenOnClicked() -> Permission '{nameof(permissionHelper.CheckAndRequestStorageReadAsync)}' not granted");
                 IsScanning = true;
                 return;
             }

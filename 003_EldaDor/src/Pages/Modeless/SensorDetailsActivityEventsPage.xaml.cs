@@ -1,5 +1,5 @@
 using System;
-using Logging.Extensions;
+using Logging;
 using EldaDor.ViewModels.Pages;
 using EldaDor.ViewModels.Items;
 using Xamarin.Forms;

@@ -274,7 +274,7 @@ namespace EldaDor.Pages.Modeless
 
         private static void MonitorClassMemoryUsage(WeakReference weakReference)
         {
-            (Application.Current as App)?.MonitorClassMemoryUsage(weakReference);
+            (Xamarin.Forms.Application.Current as App)?.MonitorClassMemoryUsage(weakReference);
         }
 
         private async Task<Page> BuildDetailsPage()

@@ -1,4 +1,5 @@
 using EldaDor.ViewModels.Items;
+using Logging;
 using EldaDor.ViewModels.Pages;
 using System;
 using Xamarin.Forms;

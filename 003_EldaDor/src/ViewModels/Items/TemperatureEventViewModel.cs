@@ -16,10 +16,10 @@ namespace EldaDor.ViewModels.Items
             // or the cast fails.
             switch (type)
             {
-                case EventType.Hot:
+                case EventType.TemperatureHigh:
                     TextColor = (Color)Xamarin.Forms.Application.Current.Resources["CommonSignalRedColor"];
                     break;
-                case EventType.Cold:
+                case EventType.TemperatureLow:
                     TextColor = (Color)Xamarin.Forms.Application.Current.Resources["CommonSignalBlueColor"];
                     break;
                 default:

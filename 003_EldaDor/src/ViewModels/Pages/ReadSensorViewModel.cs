@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using EldaDor.Interfaces;
 using EldaDor.PlatformInterfaces;
+using IExternal = EldaDor.PlatformInterfaces.IExternal;
 using EldaDor.Services;
 using Language;
 using Logging;

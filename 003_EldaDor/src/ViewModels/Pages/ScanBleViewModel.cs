@@ -367,7 +367,7 @@ namespace EldaDor.ViewModels.Pages
                         {
                             var jobItem = jobItems.First();
                             // Saved only if the GATT read succeeded and a payload arrived.
-                            if (jobItem.GattRxTxReadResult == GattRxTxReadResult.Ok && jobItem.PayloadBytes != null)
+                            if (jobItem.GattRxTxReadResult == GattRxTxReadResult.Successful && jobItem.PayloadBytes != null)
                             {
                                 var sensorModel = new GlogSensorModel(jobItem.SensorType, jobItem.PayloadBytes, false);
                                 this.LogInfo("OnBluetoothReadDataFinished() => saving SensorID=" + sensorModel.SensorId + "...");
@@ -386,7 +386,7 @@ namespace EldaDor.ViewModels.Pages
                             var index = 1;
                             foreach (var jobItem in jobItems)
                             {
-                                if (jobItem.GattRxTxReadResult == GattRxTxReadResult.Ok && jobItem.PayloadBytes != null)
+                                if (jobItem.GattRxTxReadResult == GattRxTxReadResult.Successful && jobItem.PayloadBytes != null)
                                 {
                                     var sensorModel = new GlogSensorModel(jobItem.SensorType, jobItem.PayloadBytes, false);
                                     this.LogInfo($"OnBluetoothReadDataFinished() => [{index}/{jobItems.Count}] saving SensorID={sensorModel.SensorId}...");

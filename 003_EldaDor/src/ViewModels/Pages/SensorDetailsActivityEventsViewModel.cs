@@ -72,32 +72,32 @@ namespace EldaDor.ViewModels.Pages
                 // view first. Any other orientation, or no selection, hides both views.
                 switch (_selectedActivityEvent?.MainOrientation)
                 {
-                    case Orientation.VerticalNoseDown:
+                    case Orientation.NegativeY:
                         ShowSideView = false;
                         ShowTopView = true;
                         TopViewRotation = 270;
                         break;
-                    case Orientation.VerticalNoseUp:
+                    case Orientation.PositiveY:
                         ShowSideView = false;
                         ShowTopView = true;
                         TopViewRotation = 90;
                         break;
-                    case Orientation.VerticalRightSideUp:
+                    case Orientation.PositiveX:
                         ShowSideView = false;
                         ShowTopView = true;
                         TopViewRotation = 180;
                         break;
-                    case Orientation.VerticalLeftSideUp:
+                    case Orientation.NegativeX:
                         ShowSideView = false;
                         ShowTopView = true;
                         TopViewRotation = 0;
                         break;
-                    case Orientation.HorizontalFacingUp:
+                    case Orientation.PositiveZ:
                         ShowTopView = false;
                         ShowSideView = true;
                         SideViewRotation = 180;
                         break;
-                    case Orientation.HorizontalFacingDown:
+                    case Orientation.NegativeZ:
                         ShowTopView = false;
                         ShowSideView = true;
                         SideViewRotation = 0;

@@ -99,7 +99,7 @@ namespace EldaDor.ViewModels.Pages
 
             // Without an EN 60721 class the values are labelled as shock intensity, otherwise as
             // vibration intensity.
-            if (_sensorDetails.EN60721Classification == EN60721Class.None)
+            if (_sensorDetails.EN60721Classification == EN60721Class.ClassificationNone)
             {
                 ShockValueHeader = Strings.ShockIntensity;
                 ShockValueInfo = Strings.ShockIntensityInfo;

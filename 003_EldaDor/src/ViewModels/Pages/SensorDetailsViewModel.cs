@@ -272,17 +272,17 @@ namespace EldaDor.ViewModels.Pages
                                 // fall back to the generic red details icon.
                                 switch (SensorDetails.EN60721Classification)
                                 {
-                                    case EN60721Class.Class_3_2M4:
+                                    case EN60721Class.Classification2M4:
                                         imageSource = SensorDetails.EN60721ClassExceeded
                                             ? ImageSource.FromFile("EventShockDetailsRedXlEN60721_3_2M4.png")
                                             : ImageSource.FromFile("EventShockDetailsXlEN60721_3_2M4.png");
                                         break;
-                                    case EN60721Class.Class_3_2M5:
+                                    case EN60721Class.Classification2M5:
                                         imageSource = SensorDetails.EN60721ClassExceeded
                                             ? ImageSource.FromFile("EventShockDetailsRedXlEN60721_3_2M5.png")
                                             : ImageSource.FromFile("EventShockDetailsXlEN60721_3_2M5.png");
                                         break;
-                                    case EN60721Class.Class_3_2M6:
+                                    case EN60721Class.Classification2M6:
                                         imageSource = SensorDetails.EN60721ClassExceeded
                                             ? ImageSource.FromFile("EventShockDetailsRedXlEN60721_3_2M6.png")
                                             : ImageSource.FromFile("EventShockDetailsXlEN60721_3_2M6.png");
@@ -295,7 +295,7 @@ namespace EldaDor.ViewModels.Pages
                                 // With a class set, the label shows class count over detail count,
                                 // e.g. 3 classified of 10 details gives "(3/10)". Without a class
                                 // it shows only "(10)".
-                                string text = SensorDetails.EN60721Classification == EN60721Class.NotSet
+                                string text = SensorDetails.EN60721Classification == EN60721Class.ClassificationNone
                                     ? $"({SensorDetails.ShockDetailsCount})"
                                     : $"({SensorDetails.EN60721ClassCount}/{SensorDetails.ShockDetailsCount})";
                                 EventIconItems.Add(new EventIconItem(imageSource, new Command(ShowShockDetailsExecute), text));
@@ -612,7 +612,7 @@ namespace EldaDor.ViewModels.Pages
             this.LogInfo($"Factory reset Sensor ID '{SensorDetails.SensorId}' finished with result '{gattRxTxWriteResult}'");
             // After a successful reset the user is informed and the page is left, since this
             // logger's data no longer applies. On failure the user stays on the page.
-            if (gattRxTxWriteResult == GattRxTxWriteResult.Succeeded)
+            if (gattRxTxWriteResult == GattRxTxWriteResult.Success)
             {
                 await Page.DisplayAlert(Strings.MessageHeaderInformation, Strings.FactoryResetSucceeded, Strings.Ok);
 

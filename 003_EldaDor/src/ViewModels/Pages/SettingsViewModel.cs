@@ -2,6 +2,7 @@ using DataModel;
 using EldaDor.Helpers;
 using EldaDor.Interfaces;
 using EldaDor.PlatformInterfaces;
+using IExternal = EldaDor.PlatformInterfaces.IExternal;
 using Logging;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;

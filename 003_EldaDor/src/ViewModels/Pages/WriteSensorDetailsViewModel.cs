@@ -111,7 +111,7 @@ namespace EldaDor.ViewModels.Pages
                     summaryItemList.Add(new SummaryItem(Strings.MinimumShockDuration, sensorDetailsModel.MinimumShockDuration));
                     summaryItemList.Add(new SummaryItem(Strings.DataRate, sensorDetailsModel.DataRate));
 
-                    if (sensorDetailsModel.EN60721Classification != EN60721Class.Undefined)
+                    if (sensorDetailsModel.EN60721Classification != EN60721Class.ClassificationNone)
                     {
                         summaryItemList.Add(new SummaryItem(Strings.EN60721Classification, sensorDetailsModel.EN60721ClassificationAsText));
                     }

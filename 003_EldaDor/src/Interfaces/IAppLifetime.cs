@@ -1,0 +1,7 @@
+namespace EldaDor.Interfaces
+{
+    public interface IAppLifetime
+    {
+        void OnNfcRead();
+    }
+}

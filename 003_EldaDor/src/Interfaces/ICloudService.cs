@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using DecaTec.WebDav;
+
+namespace EldaDor.Interfaces
+{
+    public interface ICloudService
+    {
+        Task<bool> WebDavServerUploadFileAsync(WebDavSession webDavSession, string cloudFolder, string remoteFName, ICloudUploadData historyRecord, byte[] glogPayload);
+        bool CloudUploadJobRunning { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using DataModel.Ble;
+
+namespace DataModel.Interfaces
+{
+    public interface ITextBuilder
+    {
+        string BatteryStatus(double? batteryUsedCapacity);
+        string TemperatureRange(bool isActive, double thresholdLower, double thresholdUpper);
+        string HumidityRange(bool isActive, double thresholdUpper);
+        string RecordStatus(bool powerDown);
+        string GattRxTxStateToString(GattRxTxState gattRxTxState);
+    }
+}
