@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using DataModel;
@@ -11,13 +10,13 @@ using EldaDor.Helpers;
 using EldaDor.Interfaces;
 using EldaDor.Models;
 using EldaDor.Services;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 using IFileHelper = EldaDor.PlatformInterfaces.IFileHelper;
 
 namespace EldaDor.Tests
 {
+    /// <summary>In the phone's collection: its main thread runs what the history items hand to it.</summary>
+    [Collection("phone")]
     public class DataServiceTests : IDisposable
     {
         private readonly string _home = Directory.CreateTempSubdirectory("eldador-home-").FullName;
@@ -27,7 +26,6 @@ namespace EldaDor.Tests
         [Fact]
         public void InsertedReadingIsFoundOpenedAndDeletedWithItsFiles()
         {
-            try { _ = Device.PlatformServices; } catch (InvalidOperationException) { Device.PlatformServices = new InlinePlatformServices(); }
             var fileHelper = new FolderFileHelper(_home);
             var historyItems = new HistoryItems(fileHelper);
             WaitFor(() => historyItems.HistoryRecordVms.Count == AppGlobals.DemoHistoryRecords.Length);
@@ -40,6 +38,7 @@ namespace EldaDor.Tests
 
             var record = dataService.InsertOrUpdateRecord(new GlogSensorModel(SensorType.BelmetecGlog2, payload), payload);
 
+            WaitFor(() => dataService.FindRecord("0011223344AB") != null);
             var found = dataService.FindRecord("0011223344AB");
             Assert.Equal(record.GuidD, found.GuidD);
             Assert.Equal("Test usage", found.Shipment);
@@ -50,7 +49,7 @@ namespace EldaDor.Tests
 
             dataService.DeleteRecord(found);
 
-            Assert.Null(dataService.FindRecord("0011223344AB"));
+            WaitFor(() => dataService.FindRecord("0011223344AB") == null);
             Assert.Empty(Directory.GetFiles(_home, found.GuidD + ".*"));
             WaitFor(() => !new SQLite.SQLiteConnection(fileHelper.GetDatabasePath("belmetec-glog-v2.db"))
                 .Table<HistoryRecord>().Any(row => row.GuidD == found.GuidD));
@@ -87,27 +86,5 @@ namespace EldaDor.Tests
             public Task<GeoLocationData> GetCurrentAsync(bool locationOnly) => Task.FromResult<GeoLocationData>(null);
         }
 
-        /// <summary>
-        /// Runs main-thread work inline; the rest is not used here.
-        /// </summary>
-        private sealed class InlinePlatformServices : IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-            public string RuntimePlatform => Device.Android;
-            public OSAppTheme RequestedTheme => OSAppTheme.Light;
-            public void BeginInvokeOnMainThread(Action action) => action();
-            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
-            public Ticker CreateTicker() => throw new NotSupportedException();
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string GetHash(string input) => throw new NotSupportedException();
-            public string GetMD5Hash(string input) => throw new NotSupportedException();
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-            public Color GetNamedColor(string name) => Color.Default;
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-            public void QuitApplication() => throw new NotSupportedException();
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
-        }
     }
 }

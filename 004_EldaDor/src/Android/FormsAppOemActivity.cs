@@ -9,8 +9,11 @@ using EldaDor.Interfaces;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Plugin.Nfc;
+using EldaDor.Droid.Implementations;
+using EldaDor.Helpers;
+using Microsoft.Extensions.DependencyInjection;
 
-namespace EldaDor.Android
+namespace EldaDor.Droid
 {
     /// <summary>
     /// Base activity for the vendor variants; a subclass passes its OemAppType to this OnCreate.
@@ -23,6 +26,7 @@ namespace EldaDor.Android
         private static App _app;
         protected void OnCreate(Bundle savedInstanceState, App.OemAppType oemAppType)
         {
+            Logger.Initialize();
             base.OnCreate(savedInstanceState);
 
             Popup.Init(this, savedInstanceState);
@@ -31,9 +35,27 @@ namespace EldaDor.Android
             Xamarin.Forms.Forms.Init(this, savedInstanceState);
             CrossNfc.SetCurrentActivityResolver(() => this);
 
-            _app = new App(oemAppType);
+            _app = new App(services => RegisterPlatformServices(services, oemAppType));
 
             LoadApplication(_app);
+        }
+
+        /// <summary>
+        /// The services App resolves from its container; the edition selects the OEM helper.
+        /// </summary>
+        private static void RegisterPlatformServices(IServiceCollection services, App.OemAppType oemAppType)
+        {
+            services.AddSingleton<PlatformInterfaces.IExternal, External>();
+            services.AddSingleton<PlatformInterfaces.IFileHelper, FileHelper>();
+            services.AddSingleton<PlatformInterfaces.ILocalize, Localize>();
+            services.AddSingleton<PlatformInterfaces.IMessage, Message>();
+            services.AddSingleton<PlatformInterfaces.IPermissionHelper, PermissionHelper>();
+            services.AddSingleton<PlatformInterfaces.IKeyboardHelper, KeyboardHelper>();
+            services.AddSingleton<ILogHelper, LogHelper>();
+            if (oemAppType == App.OemAppType.ZalnefenRolog)
+                services.AddSingleton<IOemHelper, OemHelperZalnefen>();
+            else
+                services.AddSingleton<IOemHelper, OemHelperBelmetec>();
         }
 
         protected override void OnResume()

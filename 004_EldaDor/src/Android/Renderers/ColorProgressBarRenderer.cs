@@ -5,8 +5,8 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-
-namespace EldaDor.Android.Renderers
+[assembly: ExportRenderer(typeof(ColorProgressBar), typeof(EldaDor.Droid.Renderers.ColorProgressBarRenderer))]
+namespace EldaDor.Droid.Renderers
 {
     public class ColorProgressBarRenderer : ProgressBarRenderer
     {

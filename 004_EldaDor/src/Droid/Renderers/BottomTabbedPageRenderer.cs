@@ -7,6 +7,7 @@ using System.Collections.Specialized;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
+using RelativeLayout = Android.Widget.RelativeLayout;
 
 [assembly: ExportRenderer(typeof(TabbedPage),typeof(BottomTabbedPageRenderer))]
 namespace EldaDor.Droid.Renderers

@@ -1,4 +1,5 @@
 using EldaDor.Droid.Renderers;
+using Xamarin.Forms.Platform.Android;
 
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Button), typeof(StandardButtonRenderer))]
 namespace EldaDor.Droid.Renderers

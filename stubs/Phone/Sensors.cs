@@ -1,0 +1,288 @@
+// Stands in for the sensors the phone meets: NFC tags (NDEF message files) and BLE sensors that answer the app's GATT exchange.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using DataModel;
+using DataModel.Ble;
+using DataModel.Glog;
+using DataModel.Json;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions;
+using Plugin.Nfc;
+using Plugin.Nfc.Abstractions;
+
+namespace Phone
+{
+    public static class Sensors
+    {
+        private static readonly Dictionary<String, BleSensor> Known = new Dictionary<String, BleSensor>();
+
+        /// <summary>The sensors in radio range, as the last `ble` list named them.</summary>
+        public static IReadOnlyList<BleSensor> InRange { get; private set; } = new BleSensor[0];
+
+        /// <summary>
+        /// The tag for `nfc file`: a raw NDEF file as it is; a sensor's JSON (as JsonSerialize or the .glog
+        /// export write it) becomes the tag ELDADOR_HOME/tags/name.ndef, written again only when the JSON is newer.
+        /// </summary>
+        public static String TagFile(String file)
+        {
+            var path = Path.GetFullPath(file);
+            if (!File.ReadAllText(path).TrimStart().StartsWith("{"))
+                return path;
+            var home = Environment.GetEnvironmentVariable("ELDADOR_HOME");
+            if (String.IsNullOrEmpty(home))
+                home = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".eldador");
+            var tag = Path.Combine(home, "tags", Path.GetFileNameWithoutExtension(path) + ".ndef");
+            if (File.Exists(tag) && File.GetLastWriteTimeUtc(tag) >= File.GetLastWriteTimeUtc(path))
+                return tag;
+
+            // A blank tag enters the field of an NFC writer, which writes the sensor's record with the plugin's encoder.
+            var data = ReadSensorData(File.ReadAllText(path), path);
+            Directory.CreateDirectory(Path.GetDirectoryName(tag));
+            File.WriteAllBytes(tag, new byte[0]);
+            var writer = new NfcImplementation();
+            writer.TagEntered(tag);
+            String error = null;
+            writer.NfcErrorLogger += message => error = message;
+            var record = new NfcRecordInfo(NdefTypeNameFormat.NFCWellKnown, data.SensorType.GetRecordTypeAsString(), data.GetAllPayloadBytes(true));
+            writer.PublishMessage(new NfcTagInfo(new List<NfcRecordInfo> { record }, NfcImplementation.TagCapacity));
+            if (error != null)
+            {
+                File.Delete(tag);
+                throw new IOException($"Tag for '{file}' not written: {error}");
+            }
+            return tag;
+        }
+
+        /// <summary>
+        /// `ble file`: {"sensors":[{"data":"x.json" or {...}, "name", "rssi", "temperature", "humidity", "battery",
+        /// "bleActive", "lastRead"}]}. Listed sensors come into range (a known sensor id keeps its state and only
+        /// advertises its new values); sensors no longer listed leave range.
+        /// </summary>
+        public static void LoadBle(String file)
+        {
+            var directory = Path.GetDirectoryName(Path.GetFullPath(file));
+            var listed = new List<BleSensor>();
+            using (var list = JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                foreach (var entry in list.RootElement.GetProperty("sensors").EnumerateArray())
+                {
+                    var data = entry.GetProperty("data");
+                    var dataFile = data.ValueKind == JsonValueKind.String ? Path.Combine(directory, data.GetString()) : file;
+                    var sensorData = ReadSensorData(data.ValueKind == JsonValueKind.String ? File.ReadAllText(dataFile) : data.GetRawText(), dataFile);
+                    if (!Known.TryGetValue(sensorData.Info.SensorId, out var sensor))
+                        Known[sensorData.Info.SensorId] = sensor = new BleSensor(sensorData);
+                    lock (sensor)
+                    {
+                        sensor.Name = entry.TryGetProperty("name", out var name) ? name.GetString() : null;
+                        sensor.Rssi = entry.TryGetProperty("rssi", out var rssi) ? rssi.GetInt32() : -70;
+                        sensor.Temperature = entry.TryGetProperty("temperature", out var temperature) ? temperature.GetDouble() : 0;
+                        sensor.Humidity = entry.TryGetProperty("humidity", out var humidity) ? humidity.GetDouble() : 0;
+                        sensor.Battery = entry.TryGetProperty("battery", out var battery) ? battery.GetInt32() : 100;
+                        sensor.BleActive = entry.TryGetProperty("bleActive", out var bleActive) ? bleActive.GetBoolean() : (Boolean?)null;
+                        if (entry.TryGetProperty("lastRead", out var lastRead))
+                            sensor.LastReadTime = lastRead.GetDateTime().ToUniversalTime();
+                    }
+                    listed.Add(sensor);
+                }
+            }
+            foreach (var sensor in InRange.Except(listed))
+                BleRadio.Remove(sensor.Peripheral);
+            var wasInRange = InRange;
+            InRange = listed;
+            foreach (var sensor in listed)
+            {
+                sensor.Advertise();
+                if (!wasInRange.Contains(sensor))
+                    BleRadio.Add(sensor.Peripheral);
+            }
+        }
+
+        private static ISensorData ReadSensorData(String json, String file)
+        {
+            var data = SensorDataExtensions.JsonDeserialize(json);
+            if (data == null || !data.Info.IsValid)
+                throw new InvalidDataException($"'{file}' holds no sensor data");
+            return data;
+        }
+    }
+
+    /// <summary>
+    /// A BLE sensor: keeps its data and answers the app's GATT exchange (DataModel.Ble.CommonGattRxTx) on the
+    /// command and response characteristics; advertises ExtendedAdvertisementData and its name.
+    /// </summary>
+    public sealed class BleSensor
+    {
+        private const Byte StatusFailed = CommonGattRxTx.StatusOk + 1;
+        private readonly BleCharacteristic _response;
+        private MemoryStream _configuration;
+        private Int32 _configurationLength;
+        private Int32 _sent;
+
+        public BleSensor(ISensorData data)
+        {
+            Data = data;
+            var command = new BleCharacteristic(CommonGattRxTx.CommandCharacteristicId, false, true, false);
+            _response = new BleCharacteristic(CommonGattRxTx.ResponseCharacteristicId, false, false, true);
+            command.Written += (characteristic, bytes) => OnCommand(bytes);
+            Peripheral = new BlePeripheral(new Guid("00000000-0000-0000-0000-" + data.Info.SensorId), data.Info.CustomerText,
+                new BleService(CommonGattRxTx.ServiceId, command, _response));
+            Peripheral.ConnectionChanged += connected =>
+            {
+                lock (this)
+                    _configuration = null;
+            };
+        }
+
+        public BlePeripheral Peripheral { get; }
+
+        public ISensorData Data { get; private set; }
+
+        public String SensorId => Data.Info.SensorId;
+
+        /// <summary>The advertised name; null advertises the sensor's customer text.</summary>
+        public String Name { get; set; }
+
+        public Int32 Rssi { get; set; } = -70;
+
+        public Double Temperature { get; set; }
+
+        public Double Humidity { get; set; }
+
+        public Int32 Battery { get; set; } = 100;
+
+        /// <summary>Null advertises the configured BLE communication option.</summary>
+        public Boolean? BleActive { get; set; }
+
+        /// <summary>UTC; Globals.BelmetecDateTimeBase when never read. Set when the app clears the flags.</summary>
+        public DateTime LastReadTime { get; set; } = Globals.BelmetecDateTimeBase;
+
+        /// <summary>When set, the sensor falls silent once an answer would pass this many notified bytes.</summary>
+        public Int32? AnswersStopAfterBytes { get; set; }
+
+        /// <summary>Advertises the current values; a scan reports the sensor again when they changed.</summary>
+        public void Advertise()
+        {
+            lock (this)
+            {
+                var extended = new ExtendedAdvertisementData
+                {
+                    BleCommunicationIsActive = BleActive ?? Data.ExtendedData.BleCommunicationIsActive,
+                    Events = EventsSinceLastRead(),
+                    FirmwareRelease = Data.Info.FirmwareRelease ?? 0,
+                    LastReadTime = LastReadTime,
+                    Temperature = Temperature,
+                    Humidity = Humidity,
+                    RemainingBatteryLevelInPercent = Battery
+                };
+                var records = new[]
+                {
+                    new AdvertisementRecord(AdvertisementRecordType.ManufacturerSpecificData, ExtendedAdvertisementData.ToManufacturerData(SensorId, Data.SensorType, extended)),
+                    new AdvertisementRecord(AdvertisementRecordType.CompleteLocalName, Encoding.UTF8.GetBytes(Name ?? Data.Info.CustomerText))
+                };
+                var current = Peripheral.AdvertisementRecords;
+                if (Peripheral.Rssi != Rssi || current.Count != records.Length || records.Where((record, index) => !record.Data.SequenceEqual(current[index].Data)).Any())
+                    Peripheral.Advertise(Rssi, records);
+            }
+        }
+
+        private AdvertisedEvents EventsSinceLastRead()
+        {
+            Boolean New(LogBaseEvent item) => item.timeStamp > LastReadTime;
+            var climate = Data.LogfileEnvironmentalCondition?.Where(New).ToList();
+            var events = AdvertisedEvents.None;
+            if (Data.LogfileShock?.Any(New) == true)
+                events |= AdvertisedEvents.Shock;
+            if (Data.LogfileTemperature?.Any(New) == true || Data.Climate.HasTemperatureEvents(climate))
+                events |= AdvertisedEvents.Temperature;
+            if (Data.Climate.HasHumidityEvents(climate))
+                events |= AdvertisedEvents.Humidity;
+            if (Data.LogfileTamper?.Any(New) == true)
+                events |= AdvertisedEvents.Tamper;
+            if (Data.LogfileBattery?.Any(New) == true)
+                events |= AdvertisedEvents.Battery;
+            return events;
+        }
+
+        private void OnCommand(Byte[] bytes)
+        {
+            lock (this)
+            {
+                if (_configuration != null)
+                {
+                    _configuration.Write(bytes, 0, bytes.Length);
+                    if (_configuration.Length >= _configurationLength)
+                    {
+                        var written = _configuration.ToArray();
+                        _configuration = null;
+                        Answer(CommonGattRxTx.CommandWriteConfiguration, Configure(written));
+                    }
+                    return;
+                }
+                _sent = 0;
+                switch (bytes[0])
+                {
+                    case CommonGattRxTx.CommandReadData:
+                        var payload = Data.GetAllPayloadBytes(true);
+                        var sending = Send(new[] { CommonGattRxTx.CommandReadData, CommonGattRxTx.StatusOk }.Concat(BitConverter.GetBytes(payload.Length)).ToArray());
+                        for (var offset = 0; sending && offset < payload.Length; offset += CommonGattRxTx.ChunkSize)
+                            sending = Send(payload.Skip(offset).Take(CommonGattRxTx.ChunkSize).ToArray());
+                        break;
+                    case CommonGattRxTx.CommandWriteConfiguration:
+                        _configurationLength = BitConverter.ToInt32(bytes, 1);
+                        _configuration = new MemoryStream();
+                        break;
+                    case CommonGattRxTx.CommandFactoryReset:
+                        // Delivery condition: initial settings (no task GUID, no events), the device's id and firmware kept.
+                        Apply(SensorDataFactory.InitialSettings(Data.SensorType, SensorId, DateTime.UtcNow, null));
+                        LastReadTime = Globals.BelmetecDateTimeBase;
+                        Answer(CommonGattRxTx.CommandFactoryReset, true);
+                        break;
+                    case CommonGattRxTx.CommandClearFlags:
+                        // The advertised "new events" are those after the last read.
+                        LastReadTime = DateTime.UtcNow;
+                        Answer(CommonGattRxTx.CommandClearFlags, true);
+                        Advertise();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>The written configuration payload becomes the sensor's configuration.</summary>
+        private Boolean Configure(Byte[] written)
+        {
+            var configuration = new GlogReader(written, Data.SensorType).GetSensorData(Data.SensorType, true);
+            if (configuration == null)
+                return false;
+            Apply(configuration);
+            return true;
+        }
+
+        private void Apply(ISensorData data)
+        {
+            data.Info.Raw.sensorID = SensorId;
+            data.Info.Raw.version = Data.Info.Raw.version;
+            data.Info.FirmwareRelease = Data.Info.FirmwareRelease;
+            Data = data;
+            Name = null;
+            Advertise();
+        }
+
+        private void Answer(Byte command, Boolean ok)
+        {
+            Send(new[] { command, ok ? CommonGattRxTx.StatusOk : StatusFailed });
+        }
+
+        private Boolean Send(Byte[] bytes)
+        {
+            if (_sent + bytes.Length > AnswersStopAfterBytes)
+                return false;
+            _sent += bytes.Length;
+            _response.Notify(bytes);
+            return true;
+        }
+    }
+}
