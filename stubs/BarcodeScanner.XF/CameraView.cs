@@ -38,6 +38,8 @@ namespace GoogleVisionBarCodeScanner
                 Views.RemoveAll(view => !view.TryGetTarget(out _));
                 Views.Add(new WeakReference<CameraView>(this));
             }
+            // A camera view that opens starts the camera with detection on.
+            Methods.SetIsScanning(true);
         }
 
         public event EventHandler<OnDetectedEventArg> OnDetected;

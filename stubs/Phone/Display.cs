@@ -46,7 +46,7 @@ namespace Phone
             {
                 page = layer;
                 text.AppendLine(layer == CurrentPage() ? $"== {page.Title} ==" : $"== popup {page.GetType().Name} ==");
-                var toolbar = ToolbarItems(page).Select(item => $"[{item.Text}]").ToList();
+                var toolbar = ToolbarItems(page).Select(item => $"[{item.Text}]" + (item.IsEnabled ? "" : " (disabled)")).ToList();
                 if (toolbar.Count > 0)
                     text.AppendLine("toolbar: " + String.Join(" ", toolbar));
                 if (page is TabbedPage tabbed)
@@ -124,6 +124,8 @@ namespace Phone
                 case ListView _:
                 case ItemsView _:
                     return "list:";
+                case Xamarin.Forms.Shapes.Path path when path.Fill is SolidColorBrush brush:
+                    return $"(icon {brush.Color.ToHex()})";
                 default:
                     return null;
             }
@@ -212,7 +214,7 @@ namespace Phone
         /// <summary>What a tap on a visible text or image hits: the element itself, or the nearest parent with a tap gesture.</summary>
         public static bool Tap(Element page, string text)
         {
-            var toolbarItem = page is Page shown ? ToolbarItems(shown).FirstOrDefault(item => Same(item.Text, text)) : null;
+            var toolbarItem = page is Page shown ? ToolbarItems(shown).FirstOrDefault(item => Same(item.Text, text) && item.IsEnabled) : null;
             if (toolbarItem != null)
             {
                 ((IMenuItemController)toolbarItem).Activate();

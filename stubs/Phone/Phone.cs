@@ -176,10 +176,12 @@ namespace Phone
                         break;
                     case "nfc":
                         var tag = Sensors.TagFile(argument);
+                        Sensors.TagEntered(tag);
                         _instrumentation.DeliverNewIntent(_activity, new Intent("android.nfc.action.NDEF_DISCOVERED").PutExtra(CrossNfc.ExtraTagFile, tag), true);
                         break;
                     case "nfc-off":
                         CrossNfc.Current.TagRemoved();
+                        Sensors.TagLeft();
                         break;
                     case "ble":
                         Sensors.LoadBle(argument);

@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.Json;
 using DataModel;
 using DataModel.Ble;
+using DataModel.Enums;
 using DataModel.Glog;
 using DataModel.Json;
 using Plugin.BLE;
@@ -99,6 +100,63 @@ namespace Phone
                 if (!wasInRange.Contains(sensor))
                     BleRadio.Add(sensor.Peripheral);
             }
+        }
+
+        private static String _tagInField;
+        private static Byte[] _tagMessage;
+        private static NfcRecordInfo _tagRecord;
+
+        /// <summary>`nfc`: the tag enters the field; what it holds now is the sensor's data.</summary>
+        public static void TagEntered(String tag)
+        {
+            _tagInField = tag;
+            _tagMessage = File.ReadAllBytes(tag);
+            _tagRecord = ReadTag(tag);
+        }
+
+        /// <summary>
+        /// `nfc-off`: once the field is gone the sensor takes a configuration the app wrote to its tag (the power-down
+        /// state and the masked start, stop and shock settings) and its tag holds its whole data again.
+        /// </summary>
+        public static void TagLeft()
+        {
+            var tag = _tagInField;
+            _tagInField = null;
+            if (tag == null || File.ReadAllBytes(tag).SequenceEqual(_tagMessage))
+                return;
+            var read = _tagRecord;
+            var written = ReadTag(tag);
+            if (read == null || written == null || read.NdefType != written.NdefType)
+                return;
+            var type = read.NdefType.GetSensorTypeFromRecordTypeString();
+            var data = new GlogReader(read.NdefPayload, type).GetSensorData(type, false);
+            var configuration = new GlogReader(written.NdefPayload, type).GetSensorData(type, true);
+            if (data == null || configuration == null)
+                return;
+            var info = configuration.Info.Raw;
+            var shock = configuration.Shock.Raw;
+            if (info.infoWriteMask?.HasFlag(InfoWriteFlags.ForcedStartTime) == true)
+                data.Info.Raw.forcedStartTime = info.forcedStartTime;
+            if (info.infoWriteMask?.HasFlag(InfoWriteFlags.ForcedStopTime) == true)
+                data.Info.Raw.forcedStopTime = info.forcedStopTime;
+            if (shock.writeMask?.HasFlag(ShockWriteFlags.Datarate) == true)
+                data.Shock.Raw.datarate = shock.datarate;
+            if (shock.writeMask?.HasFlag(ShockWriteFlags.Duration) == true)
+                data.Shock.Raw.duration = shock.duration;
+            data.Shock.Raw.powerdown = shock.powerdown;
+            var writer = new NfcImplementation();
+            writer.TagEntered(tag);
+            writer.PublishMessage(new NfcTagInfo(new List<NfcRecordInfo> { new NfcRecordInfo(read.NdefTnf, read.NdefType, data.GetAllPayloadBytes(true)) }, NfcImplementation.TagCapacity));
+        }
+
+        /// <summary>The first record of the tag's NDEF message, as the plugin decodes it; null if none.</summary>
+        private static NfcRecordInfo ReadTag(String tag)
+        {
+            NfcRecordInfo record = null;
+            var reader = new NfcImplementation();
+            reader.TagDiscovered += info => record = info.Records.FirstOrDefault();
+            reader.TagEntered(tag);
+            return record;
         }
 
         private static ISensorData ReadSensorData(String json, String file)

@@ -12,9 +12,14 @@ namespace EldaDor.Tests
         public PhoneFixture()
         {
             Home = Directory.CreateTempSubdirectory("eldador-phone-").FullName;
+            // Uploads go to the WebDAV server that .ci/run starts, never to the address the code names.
+            File.WriteAllText(Path.Combine(Home, "preferences.json"), $"{{\"cloud_server\": \"{CloudServer}\"}}");
             Phone = new Phone.Phone(Home);
             StartScreen = Phone.Start();
         }
+
+        /// <summary>The nginx WebDAV server of .ci/webdav.conf, or the one ELDADOR_WEBDAV names.</summary>
+        public static string CloudServer => Environment.GetEnvironmentVariable("ELDADOR_WEBDAV") ?? "http://127.0.0.1:8642";
 
         public string Home { get; }
 

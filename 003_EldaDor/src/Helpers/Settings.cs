@@ -15,6 +15,9 @@ namespace EldaDor.Helpers
         private const string KeyShowLocationSetting = "show_location_setting";
         private const string KeyEmailAddress = "email_address";
         private const string KeyStopPin = "stop_pin";
+        private const string KeyCloudServer = "cloud_server";
+        private const string KeyCloudUser = "cloud_user";
+        private const string KeyCloudPassword = "cloud_password";
 
         #endregion
 
@@ -27,6 +30,7 @@ namespace EldaDor.Helpers
         /// </summary>
         private static readonly string EmailAddressDefaultValue = string.Empty;
         private static readonly string StopPinDefaultValue = string.Empty;
+        private static readonly string CloudServerDefaultValue = "https://webdav.hidrive.strato.com";
 
         #endregion
 
@@ -47,5 +51,14 @@ namespace EldaDor.Helpers
             get => Xamarin.Essentials.Preferences.Get(KeyStopPin, StopPinDefaultValue);
             set => Xamarin.Essentials.Preferences.Set(KeyStopPin, value);
         }
+
+        /// <summary>
+        /// The WebDAV server the readings are uploaded to, and its credentials.
+        /// </summary>
+        public static string CloudServer => Xamarin.Essentials.Preferences.Get(KeyCloudServer, CloudServerDefaultValue);
+
+        public static string CloudUser => Xamarin.Essentials.Preferences.Get(KeyCloudUser, string.Empty);
+
+        public static string CloudPassword => Xamarin.Essentials.Preferences.Get(KeyCloudPassword, string.Empty);
     }
 }

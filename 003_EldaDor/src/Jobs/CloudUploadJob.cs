@@ -16,6 +16,7 @@ namespace EldaDor.Jobs
     public class CloudUploadJob : IPeriodicTask
     {
         private static readonly object RunningLock = new object();
+        private static bool _runAgain;
         private readonly IHistoryItems _historyItems;
         private readonly IUsageItems _usageItems;
         private readonly ICloudService _cloudService;
@@ -36,11 +37,14 @@ namespace EldaDor.Jobs
             {
                 if (_cloudService.CloudUploadJobRunning)
                 {
+                    // Records changed during the running upload (e.g. a location came) go in one more run.
+                    _runAgain = true;
                     return true;
                 }
                 _cloudService.CloudUploadJobRunning = true;
             }
 
+            var runAgain = false;
             try
             {
                 var oemHelper = App.GetService<IOemHelper>();
@@ -49,7 +53,7 @@ namespace EldaDor.Jobs
                     return true;
                 }
 
-                using (var webDavSession = new WebDavSession(new NetworkCredential()))
+                using (var webDavSession = new WebDavSession(new NetworkCredential(Helpers.Settings.CloudUser, Helpers.Settings.CloudPassword)))
                 {
                     foreach (var historyRecordVm in _historyItems.GetItemsToUpload())
                     {
@@ -79,10 +83,15 @@ namespace EldaDor.Jobs
             }
             finally
             {
-                _cloudService.CloudUploadJobRunning = false;
+                lock (RunningLock)
+                {
+                    _cloudService.CloudUploadJobRunning = false;
+                    runAgain = _runAgain;
+                    _runAgain = false;
+                }
             }
 
-            return true;
+            return !runAgain || await StartJob();
         }
 
         /// <summary>

@@ -44,6 +44,7 @@ namespace EldaDor.Services
             }
 
             //Write sensor data
+            this._sensorData.SetCurrentTimeIfNecessary();
             var result = await this.BluetoothGattRxTx.WriteConfigurationPayloadAsync(this._sensorData);
             // Usage is recorded only when the write succeeded, so failed attempts leave no
             // database entry.

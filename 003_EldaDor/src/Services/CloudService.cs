@@ -29,8 +29,8 @@ namespace EldaDor.Services
                 // "b/x.glog".
                 var logFName = $"{cloudFolder.Split('/').LastOrDefault()}/{remoteFName}";
                 // The cloud folder is expected to begin with a slash, since it is joined straight
-                // after the host name.
-                var cloudUrl = $"https://webdav.hidrive.strato.com{cloudFolder}/{remoteFName}";
+                // after the server address.
+                var cloudUrl = $"{Helpers.Settings.CloudServer}{cloudFolder}/{remoteFName}";
 
                 this.LogInfo($"WebDavServerUploadFileAsync() => '{logFName}'...");
 

@@ -62,9 +62,14 @@ namespace EldaDor.Services
                                    .OrderByDescending(record => record.ReadUtcTimestamp).FirstOrDefault();
         }
 
+        /// <summary>
+        /// The stored reading re-parsed, or null when the record has no readable payload (the demo
+        /// records of a new install have none).
+        /// </summary>
         public GlogSensorModel GetRecordGlogSensorModel(SensorType sensorType, string guidD)
         {
-            return new GlogSensorModel(sensorType, _historyItems.GetPayload(guidD));
+            var glogSensorModel = new GlogSensorModel(sensorType, _historyItems.GetPayload(guidD));
+            return glogSensorModel.SensorData == null ? null : glogSensorModel;
         }
 
         public string BuildRecordGlogFile(SensorType sensorType, string guidD)

@@ -286,7 +286,28 @@ namespace Xamarin.Forms.Platform.Android
         private static void Enable(Element element)
         {
             if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
                 visual.IsPlatformEnabled = true;
+                if (visual is TabbedPage tabbed)
+                    ShowTabs(tabbed);
+            }
+        }
+
+        /// <summary>
+        /// As the tab bar does: while the tabbed page is on the screen, the tab left disappears and the tab selected appears.
+        /// </summary>
+        private static void ShowTabs(TabbedPage tabbed)
+        {
+            tabbed.PropertyChanging += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(TabbedPage.CurrentPage) && tabbed.CurrentPage != null && tabbed.CurrentPage == CurrentPage)
+                    tabbed.CurrentPage.SendDisappearing();
+            };
+            tabbed.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(TabbedPage.CurrentPage) && tabbed.CurrentPage != null && tabbed.CurrentPage == CurrentPage)
+                    tabbed.CurrentPage.SendAppearing();
+            };
         }
 
         private static void Open(Object dialog)

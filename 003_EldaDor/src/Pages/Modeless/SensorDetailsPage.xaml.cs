@@ -162,9 +162,9 @@ namespace EldaDor.Pages.Modeless
             if (_isNewData && _withCloudConnection && _sensorDetailsVm.SensorDetails.BleCommunicationIsActive)
             {
                 ToolbarItems.Add(new ToolbarItem { Text = Strings.MenuFactoryReset, IconImageSource = ImageSource.FromFile("FactoryResetWhite.png"), Command = _sensorDetailsVm.FactoryResetCommand });
-                // Factory reset starts disabled. It is enabled only when ShowCloudUploadDone
-                // becomes true, in OnViewModelPropertyChanged.
-                SetToolbarItemIsEnabled(Strings.MenuFactoryReset, false);
+                // Factory reset is enabled once ShowCloudUploadDone is true: already now, or
+                // later in OnViewModelPropertyChanged.
+                SetToolbarItemIsEnabled(Strings.MenuFactoryReset, _sensorDetailsVm.ShowCloudUploadDone);
             }
             // Share and e-mail are added disabled, then enabled only if the loaded data is valid.
             ToolbarItems.Add(new ToolbarItem { Text = Strings.MenuShare, IconImageSource = ImageSource.FromFile("ShareWhite.png"), Command = _sensorDetailsVm.ShareCommand });

@@ -108,7 +108,8 @@ namespace EldaDor.ViewModels.Pages
 
             // A relative route: it pushes onto the History tab through the History/SensorDetails
             // route and always sends IsNewData=false, so the page shows a stored record.
-            // EscapeDataString throws if GuidD, EnteredPin or LocationAddress is null.
+            // EscapeDataString throws if GuidD or EnteredPin is null; the location is the text the list
+            // shows (searching, address or coordinates).
             var navigationPath =
                 $"{nameof(AppShellRouting.SensorDetails)}?" +
                 $"{nameof(SensorDetailsRouting.SensorType)}={Uri.EscapeDataString(record.SensorType.ToString())}&" +
@@ -117,7 +118,7 @@ namespace EldaDor.ViewModels.Pages
                 $"{nameof(SensorDetailsRouting.IsNewData)}={Uri.EscapeDataString("false")}&" +
                 $"{nameof(SensorDetailsRouting.WithCloudConnection)}={Uri.EscapeDataString(record.WithCloudConnection().ToString())}&" +
                 $"{nameof(SensorDetailsRouting.IsUploaded)}={Uri.EscapeDataString(record.IsUploaded.ToString())}&" +
-                $"{nameof(SensorDetailsRouting.GeoLocationText)}={Uri.EscapeDataString(record.LocationAddress)}";
+                $"{nameof(SensorDetailsRouting.GeoLocationText)}={Uri.EscapeDataString(historyRecordVm.LocationAddress)}";
 
             await Shell.Current.GoToAsync(navigationPath);
         }
