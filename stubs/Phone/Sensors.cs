@@ -40,21 +40,10 @@ namespace Phone
             if (File.Exists(tag) && File.GetLastWriteTimeUtc(tag) >= File.GetLastWriteTimeUtc(path))
                 return tag;
 
-            // A blank tag enters the field of an NFC writer, which writes the sensor's record with the plugin's encoder.
+            // The tag holds the sensor's record, encoded as the plugin encodes NDEF messages.
             var data = ReadSensorData(File.ReadAllText(path), path);
             Directory.CreateDirectory(Path.GetDirectoryName(tag));
-            File.WriteAllBytes(tag, new byte[0]);
-            var writer = new NfcImplementation();
-            writer.TagEntered(tag);
-            String error = null;
-            writer.NfcErrorLogger += message => error = message;
-            var record = new NfcRecordInfo(NdefTypeNameFormat.NFCWellKnown, data.SensorType.GetRecordTypeAsString(), data.GetAllPayloadBytes(true));
-            writer.PublishMessage(new NfcTagInfo(new List<NfcRecordInfo> { record }, NfcImplementation.TagCapacity));
-            if (error != null)
-            {
-                File.Delete(tag);
-                throw new IOException($"Tag for '{file}' not written: {error}");
-            }
+            File.WriteAllBytes(tag, NdefMessage.Encode(new[] { new NfcRecordInfo(NdefTypeNameFormat.NFCWellKnown, data.SensorType.GetRecordTypeAsString(), data.GetAllPayloadBytes(true)) }));
             return tag;
         }
 
@@ -144,19 +133,20 @@ namespace Phone
             if (shock.writeMask?.HasFlag(ShockWriteFlags.Duration) == true)
                 data.Shock.Raw.duration = shock.duration;
             data.Shock.Raw.powerdown = shock.powerdown;
-            var writer = new NfcImplementation();
-            writer.TagEntered(tag);
-            writer.PublishMessage(new NfcTagInfo(new List<NfcRecordInfo> { new NfcRecordInfo(read.NdefTnf, read.NdefType, data.GetAllPayloadBytes(true)) }, NfcImplementation.TagCapacity));
+            File.WriteAllBytes(tag, NdefMessage.Encode(new[] { new NfcRecordInfo(read.NdefTnf, read.NdefType, data.GetAllPayloadBytes(true)) }));
         }
 
         /// <summary>The first record of the tag's NDEF message, as the plugin decodes it; null if none.</summary>
         private static NfcRecordInfo ReadTag(String tag)
         {
-            NfcRecordInfo record = null;
-            var reader = new NfcImplementation();
-            reader.TagDiscovered += info => record = info.Records.FirstOrDefault();
-            reader.TagEntered(tag);
-            return record;
+            try
+            {
+                return NdefMessage.Decode(File.ReadAllBytes(tag)).FirstOrDefault();
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
         }
 
         private static ISensorData ReadSensorData(String json, String file)

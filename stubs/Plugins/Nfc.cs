@@ -244,9 +244,9 @@ namespace Plugin.Nfc
     /// <summary>
     /// NDEF message encoding (NFC Forum NDEF 1.0): each record has a header byte
     /// MB|ME|CF|SR|IL|TNF, the type length, a 1-byte (SR) or 4-byte payload length, an optional
-    /// id length, then type, id and payload.
+    /// id length, then type, id and payload. Public for the phone, which makes and reads tag files with it.
     /// </summary>
-    internal static class NdefMessage
+    public static class NdefMessage
     {
         private const byte Mb = 0x80, Me = 0x40, Cf = 0x20, Sr = 0x10, Il = 0x08, TnfMask = 0x07;
 

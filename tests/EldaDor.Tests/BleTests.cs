@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace EldaDor.Tests
@@ -18,11 +17,8 @@ namespace EldaDor.Tests
         }
 
         /// <summary>examples/glog2.json as another running sensor: its own id, task GUID and customer text.</summary>
-        private static string Sensor(string id, string text, [CallerFilePath] string source = "")
-        {
-            var json = File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", "glog2.json"));
-            return json.Replace("0A1B2C3D4E51", id).Replace("Pallet 7 Hamburg", text).Replace("6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A35BB" + id[2..]);
-        }
+        private static string Sensor(string id, string text) =>
+            PhoneFixture.Example("glog2.json", "0A1B2C3D4E51", id, "Pallet 7 Hamburg", text, "6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A35BB" + id[2..]);
 
         /// <summary>A `ble` list: each sensor as (data, rssi, temperature, humidity, battery).</summary>
         private string InRange(string name, params (string data, int rssi, double temperature, double humidity, int battery)[] sensors)

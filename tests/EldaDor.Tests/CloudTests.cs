@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using DataModel;
 using DataModel.Cloud;
@@ -29,13 +28,8 @@ namespace EldaDor.Tests
         }
 
         /// <summary>examples/glog2-cloud.json (cloud customer id "A") as a sensor of its own: id and task GUID.</summary>
-        private string CloudSensor(string id, [CallerFilePath] string source = "")
-        {
-            var file = Path.Combine(_folder, id + ".json");
-            File.WriteAllText(file, File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", "glog2-cloud.json"))
-                .Replace("0A1B2C3D4E53", id).Replace("3B8E5D21C6A94F0B8E7D2C1A5F3E9B60", "3B8E5D21C6A94F0B8E7D" + id));
-            return file;
-        }
+        private static string CloudSensor(string id) =>
+            PhoneFixture.SensorFile("glog2-cloud.json", id + ".json", "0A1B2C3D4E53", id, "3B8E5D21C6A94F0B8E7D2C1A5F3E9B60", "3B8E5D21C6A94F0B8E7D" + id);
 
         private static string GuidD(string id) => Guid.Parse("3B8E5D21C6A94F0B8E7D" + id).ToString();
 

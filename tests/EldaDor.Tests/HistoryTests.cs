@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using DataModel.Json;
 using Xunit;
 
@@ -27,22 +26,13 @@ namespace EldaDor.Tests
             return String.Join("\n", said);
         }
 
-        /// <summary>examples/glog2.json as a sensor of its own (id, task GUID and customer text).</summary>
-        private static string Sensor([CallerFilePath] string source = "")
-        {
-            var json = File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", "glog2.json"))
-                .Replace("0A1B2C3D4E51", "0A1B2C3D4E71").Replace("Pallet 7 Hamburg", "History pallet 71")
-                .Replace("6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C1B2C3D4E71");
-            var file = Path.Combine(Directory.CreateTempSubdirectory("eldador-history-").FullName, "history-glog2.json");
-            File.WriteAllText(file, json);
-            return file;
-        }
-
         [Fact]
         public void ReadingIsListedOpenedSharedAsGlogAndDeletedWithItsFiles()
         {
             var phone = _fixture.Phone;
-            var sensor = Sensor();
+            // examples/glog2.json as a sensor of its own (id, task GUID and customer text).
+            var sensor = PhoneFixture.SensorFile("glog2.json", "history-glog2.json", "0A1B2C3D4E51", "0A1B2C3D4E71", "Pallet 7 Hamburg", "History pallet 71",
+                "6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C1B2C3D4E71");
             phone.Execute($"nfc {sensor}");
             Assert.True(phone.Wait("0A1B2C3D4E71", TimeSpan.FromSeconds(15)));
             phone.Execute("nfc-off");

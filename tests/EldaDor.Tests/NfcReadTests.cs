@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -17,15 +16,9 @@ namespace EldaDor.Tests
         }
 
         /// <summary>An example sensor file as a sensor of its own: id, task GUID and customer text end in the given digits.</summary>
-        private static string Sensor(string example, string id, string digits, [CallerFilePath] string source = "")
-        {
-            var json = File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", example))
-                .Replace(id, "0A1B2C3D4E" + digits).Replace("Pallet 7 Hamburg", "NFC pallet " + digits)
-                .Replace("6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C8D7E5F1A" + digits);
-            var file = Path.Combine(Directory.CreateTempSubdirectory("eldador-nfc-").FullName, example);
-            File.WriteAllText(file, json);
-            return file;
-        }
+        private static string Sensor(string example, string id, string digits) =>
+            PhoneFixture.SensorFile(example, example, id, "0A1B2C3D4E" + digits, "Pallet 7 Hamburg", "NFC pallet " + digits,
+                "6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C8D7E5F1A" + digits);
 
         private string EnterPin(string pin)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace EldaDor.Tests
@@ -26,6 +27,25 @@ namespace EldaDor.Tests
         public Phone.Phone Phone { get; }
 
         public string StartScreen { get; }
+
+        /// <summary>The text of examples/NAME with each (old, new) pair of replacements replaced in turn.</summary>
+        public static string Example(string name, params string[] replacements)
+        {
+            var text = File.ReadAllText(Path.Combine(Examples(), name));
+            for (var i = 0; i < replacements.Length; i += 2)
+                text = text.Replace(replacements[i], replacements[i + 1]);
+            return text;
+        }
+
+        /// <summary>Example(example, replacements) written as FILE into a new temp folder; gives its path.</summary>
+        public static string SensorFile(string example, string file, params string[] replacements)
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory("eldador-sensor-").FullName, file);
+            File.WriteAllText(path, Example(example, replacements));
+            return path;
+        }
+
+        private static string Examples([CallerFilePath] string source = "") => Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples");
 
         public void Dispose()
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace EldaDor.Tests
@@ -28,11 +27,6 @@ namespace EldaDor.Tests
             return String.Join("\n", said);
         }
 
-        private static string Example([CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", "glog2.json");
-        }
-
         /// <summary>Unlocks the developer tools with seven quick taps on the About logo.</summary>
         private string TapLogoSevenTimes()
         {
@@ -49,9 +43,8 @@ namespace EldaDor.Tests
             Assert.Contains("a@example.org; b@example.org; c@example.org", _fixture.Phone.Execute("tap OK"));
 
             // examples/glog2.json as a sensor of its own (id and task GUID), so the reading is this test's.
-            var sensor = Path.Combine(Directory.CreateTempSubdirectory("eldador-settings-").FullName, "settings-glog2.json");
-            File.WriteAllText(sensor, File.ReadAllText(Example())
-                .Replace("0A1B2C3D4E51", "0A1B2C3D4E61").Replace("6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C1B2C3D4E61"));
+            var sensor = PhoneFixture.SensorFile("glog2.json", "settings-glog2.json", "0A1B2C3D4E51", "0A1B2C3D4E61",
+                "6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C1B2C3D4E61");
             _fixture.Phone.Execute($"nfc {sensor}");
             Assert.True(_fixture.Phone.Wait("0A1B2C3D4E61", TimeSpan.FromSeconds(15)));
             Assert.Contains("[email] to: a@example.org, b@example.org, c@example.org;", Said("tap Send email"));

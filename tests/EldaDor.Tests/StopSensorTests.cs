@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using DataModel;
 using DataModel.Enums;
@@ -21,18 +20,13 @@ namespace EldaDor.Tests
             _fixture = fixture;
         }
 
-        private static string Example([CallerFilePath] string source = "") =>
-            Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", "glog2.json");
-
         [Fact]
         public void RightStopPinWritesTheStopConfigurationAndWrongPinLeavesTheTag()
         {
             var phone = _fixture.Phone;
             var said = new List<string>();
             phone.Said += said.Add;
-            var sensor = Path.Combine(Directory.CreateTempSubdirectory("eldador-stop-").FullName, "stop-sensor.json");
-            File.WriteAllText(sensor, File.ReadAllText(Example())
-                .Replace("0A1B2C3D4E51", "0A1B2C3D4E91"));
+            var sensor = PhoneFixture.SensorFile("glog2.json", "stop-sensor.json", "0A1B2C3D4E51", "0A1B2C3D4E91");
             var tag = Phone.Sensors.TagFile(sensor);
             var running = File.ReadAllBytes(tag);
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using DataModel.Glog;
 using DataModel.Json;
 using EldaDor.Models;
@@ -22,11 +21,6 @@ namespace EldaDor.Tests
             _fixture = fixture;
         }
 
-        private static string Example(string name, [CallerFilePath] string source = "")
-        {
-            return File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "..", "..", "examples", name));
-        }
-
         /// <summary>Goes to the activation and shows the profile QR code to the camera.</summary>
         private string ScanProfile(string qrText)
         {
@@ -41,9 +35,9 @@ namespace EldaDor.Tests
         {
             var phone = _fixture.Phone;
             var list = Path.Combine(_folder, "new.json");
-            File.WriteAllText(list, "{\"sensors\":[{\"data\":" + Example("glog2-new.json").Replace("0A1B2C3D4E52", "0C1B2C3D4E81") + "}]}");
+            File.WriteAllText(list, "{\"sensors\":[{\"data\":" + PhoneFixture.Example("glog2-new.json", "0A1B2C3D4E52", "0C1B2C3D4E81") + "}]}");
             phone.Execute("ble " + list);
-            var qrText = Example("profile-glog2.txt");
+            var qrText = PhoneFixture.Example("profile-glog2.txt");
 
             Assert.Contains("== Scan sensor ID ==", ScanProfile(qrText));
             phone.Execute("type Sensor ID 0c1b2c3d4e81");
@@ -80,7 +74,7 @@ namespace EldaDor.Tests
             var said = "";
             Action<string> listen = text => said += text + "\n";
             phone.Said += listen;
-            var screen = ScanProfile(Example("profile-glog2.txt").Replace("\"Check\":\"", "\"Check\":\"x"));
+            var screen = ScanProfile(PhoneFixture.Example("profile-glog2.txt").Replace("\"Check\":\"", "\"Check\":\"x"));
             phone.Said -= listen;
 
             Assert.Contains("[toast] The QR code holds no valid profile.", said);
