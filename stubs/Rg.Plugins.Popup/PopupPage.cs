@@ -24,5 +24,8 @@ namespace Rg.Plugins.Popup.Pages
             get => (IPopupAnimation)GetValue(AnimationProperty);
             set => SetValue(AnimationProperty, value);
         }
+
+        /// <summary>The back key closes the popup unless a derived page handles it.</summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }
