@@ -38,7 +38,13 @@ namespace Phone
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("ELDADOR_HOME", Home);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Home);
+            // The phone's cloud setting points at this machine's WebDAV server, never at the address the code names.
+            if (Xamarin.Essentials.Preferences.Get("cloud_server", (string)null) == null)
+                Xamarin.Essentials.Preferences.Set("cloud_server", CloudServer);
         }
+
+        /// <summary>This machine's WebDAV server: ELDADOR_WEBDAV, else the nginx of .ci/webdav.conf.</summary>
+        public static string CloudServer => Environment.GetEnvironmentVariable("ELDADOR_WEBDAV") ?? "http://127.0.0.1:8642";
 
         public string Home { get; }
 

@@ -16,16 +16,6 @@ namespace EldaDor.Tests
             _fixture = fixture;
         }
 
-        private string Said(string command)
-        {
-            var said = new List<string>();
-            Action<string> listen = said.Add;
-            _fixture.Phone.Said += listen;
-            _fixture.Phone.Execute(command);
-            _fixture.Phone.Said -= listen;
-            return String.Join("\n", said);
-        }
-
         [Fact]
         public void ReadingIsListedOpenedSharedAsGlogAndDeletedWithItsFiles()
         {
@@ -42,7 +32,7 @@ namespace EldaDor.Tests
             Assert.True(phone.Wait("toolbar: [Share] [Send email]", TimeSpan.FromSeconds(15)));
             Assert.Contains("0A1B2C3D4E71", phone.Screen());
 
-            var shared = Said("tap Share");
+            var shared = _fixture.Said("tap Share");
             Assert.StartsWith("[share] 6f1c2a9e-4b7d-4e21-9a35-0c1b2c3d4e71.glog: ", shared);
             var glog = shared.Substring(shared.IndexOf(": ", StringComparison.Ordinal) + 2);
             Assert.Equal(SensorDataExtensions.JsonDeserialize(File.ReadAllText(sensor)).GetAllPayloadBytes(true),

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Xunit;
@@ -13,20 +14,28 @@ namespace EldaDor.Tests
         public PhoneFixture()
         {
             Home = Directory.CreateTempSubdirectory("eldador-phone-").FullName;
-            // Uploads go to the WebDAV server that .ci/run starts, never to the address the code names.
-            File.WriteAllText(Path.Combine(Home, "preferences.json"), $"{{\"cloud_server\": \"{CloudServer}\"}}");
             Phone = new Phone.Phone(Home);
             StartScreen = Phone.Start();
         }
 
-        /// <summary>The nginx WebDAV server of .ci/webdav.conf, or the one ELDADOR_WEBDAV names.</summary>
-        public static string CloudServer => Environment.GetEnvironmentVariable("ELDADOR_WEBDAV") ?? "http://127.0.0.1:8642";
+        public static string CloudServer => global::Phone.Phone.CloudServer;
 
         public string Home { get; }
 
         public Phone.Phone Phone { get; }
 
         public string StartScreen { get; }
+
+        /// <summary>Runs the command and gives what the phone said besides the screen, a line each.</summary>
+        public string Said(string command)
+        {
+            var said = new List<string>();
+            Action<string> listen = said.Add;
+            Phone.Said += listen;
+            Phone.Execute(command);
+            Phone.Said -= listen;
+            return String.Join("\n", said);
+        }
 
         /// <summary>The text of examples/NAME with each (old, new) pair of replacements replaced in turn.</summary>
         public static string Example(string name, params string[] replacements)

@@ -17,21 +17,11 @@ namespace EldaDor.Tests
             _fixture = fixture;
         }
 
-        private string Said(string command)
-        {
-            var said = new List<string>();
-            Action<string> listen = said.Add;
-            _fixture.Phone.Said += listen;
-            _fixture.Phone.Execute(command);
-            _fixture.Phone.Said -= listen;
-            return String.Join("\n", said);
-        }
-
         /// <summary>Unlocks the developer tools with seven quick taps on the About logo.</summary>
         private string TapLogoSevenTimes()
         {
             _fixture.Phone.Execute("go About");
-            return String.Concat(Enumerable.Range(0, 7).Select(_ => Said("tap BelmetecGlog")));
+            return String.Concat(Enumerable.Range(0, 7).Select(_ => _fixture.Said("tap BelmetecGlog")));
         }
 
         [Fact]
@@ -47,7 +37,7 @@ namespace EldaDor.Tests
                 "6F1C2A9E4B7D4E219A350C8D7E5F1A42", "6F1C2A9E4B7D4E219A350C1B2C3D4E61");
             _fixture.Phone.Execute($"nfc {sensor}");
             Assert.True(_fixture.Phone.Wait("0A1B2C3D4E61", TimeSpan.FromSeconds(15)));
-            Assert.Contains("[email] to: a@example.org, b@example.org, c@example.org;", Said("tap Send email"));
+            Assert.Contains("[email] to: a@example.org, b@example.org, c@example.org;", _fixture.Said("tap Send email"));
             _fixture.Phone.Execute("back");
 
             // The app keeps its services once per process: a restart is a second phone process on the same home.
