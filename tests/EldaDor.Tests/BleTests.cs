@@ -29,12 +29,13 @@ namespace EldaDor.Tests
             return file;
         }
 
-        private string Search()
+        /// <summary>Starts a search and waits until the list says how many of the sensors found are marked.</summary>
+        private string Search(string marked)
         {
             var phone = _fixture.Phone;
             phone.Execute("go Read sensor");
             phone.Execute("tap Start search");
-            Assert.True(phone.Wait("marked for reading", TimeSpan.FromSeconds(15)), phone.Screen());
+            Assert.True(phone.Wait(marked, TimeSpan.FromSeconds(15)), phone.Screen());
             return phone.Screen();
         }
 
@@ -43,8 +44,7 @@ namespace EldaDor.Tests
         {
             var phone = _fixture.Phone;
             phone.Execute("ble " + InRange("two.json", (Sensor("0B1B2C3D4E61", "BLE pallet 61"), -60, 20, 40, 90), (Sensor("0B1B2C3D4E62", "BLE pallet 62"), -70, 20, 40, 90)));
-            var list = Search();
-            Assert.Contains("2 of 2 sensors marked", list);
+            var list = Search("2 of 2 sensors marked");
             Assert.Contains("BLE pallet 61 | Sensor ID: 0B1B2C3D4E61", list);
             Assert.Contains("BLE pallet 62 | Sensor ID: 0B1B2C3D4E62", list);
 
@@ -66,7 +66,7 @@ namespace EldaDor.Tests
             sensor.AnswersStopAfterBytes = 100;
             try
             {
-                Search();
+                Search("1 of 1 sensor marked");
                 phone.Execute("pick BLE pallet 63");
                 Assert.True(phone.Wait("No valid data received from sensor 0B1B2C3D4E63.", TimeSpan.FromSeconds(20)));
                 Assert.DoesNotContain("popup", phone.Execute("answer OK"));

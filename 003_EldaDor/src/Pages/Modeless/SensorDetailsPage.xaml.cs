@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using DataModel;
@@ -156,7 +157,9 @@ namespace EldaDor.Pages.Modeless
             base.OnAppearing();
             _sensorDetailsVm.PropertyChanged += OnViewModelPropertyChanged;
             _historyItems.DataChanged += OnDataChanged;
-            await _sensorDetailsVm.GetSensorData(_sensorType, _guidD, _enteredPin, _withCloudConnection, _isUploaded, _geoLocationText);
+            // An upload that ended before this page listened to DataChanged is in the stored record.
+            var isUploaded = _historyItems.HistoryRecordVms.FirstOrDefault(record => record.GuidD == _guidD)?.BaseRecord.IsUploaded ?? _isUploaded;
+            await _sensorDetailsVm.GetSensorData(_sensorType, _guidD, _enteredPin, _withCloudConnection, isUploaded, _geoLocationText);
             // Factory reset is offered only for newly read data with a cloud connection while
             // Bluetooth communication is still active.
             if (_isNewData && _withCloudConnection && _sensorDetailsVm.SensorDetails.BleCommunicationIsActive)
