@@ -327,8 +327,11 @@ namespace Plugin.BLE
             return Task.CompletedTask;
         }
 
+        private readonly object _reportGate = new object();
+
         /// <summary>
-        /// Raises DeviceDiscovered on a worker thread while a scan runs and the peripheral passes its filter.
+        /// Raises DeviceDiscovered on a worker thread while a scan runs and the peripheral passes its filter;
+        /// one result at a time, as a scan callback delivers them.
         /// </summary>
         internal void Report(BlePeripheral peripheral)
         {
@@ -343,8 +346,11 @@ namespace Plugin.BLE
             {
                 Task.Run(() =>
                 {
-                    if (IsScanning)
-                        DeviceDiscovered?.Invoke(this, new DeviceEventArgs { Device = peripheral });
+                    lock (_reportGate)
+                    {
+                        if (IsScanning)
+                            DeviceDiscovered?.Invoke(this, new DeviceEventArgs { Device = peripheral });
+                    }
                 });
             }
         }

@@ -261,7 +261,9 @@ namespace EldaDor.ViewModels.Pages
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (_progressPopupPage == null)
+                // CloseProgressPopup may clear the field on another thread meanwhile.
+                var progressPopupPage = _progressPopupPage;
+                if (progressPopupPage == null)
                 {
                     return;
                 }
@@ -275,8 +277,8 @@ namespace EldaDor.ViewModels.Pages
                 {
                     return;
                 }
-                _progressPopupPage.Message = $"{current}/{max} - {messageString}";
-                _progressPopupPage.Progress = newProgress;
+                progressPopupPage.Message = $"{current}/{max} - {messageString}";
+                progressPopupPage.Progress = newProgress;
                 _oldProgress = newProgress;
 
             });
