@@ -33,10 +33,8 @@ namespace Phone
             var path = Path.GetFullPath(file);
             if (!File.ReadAllText(path).TrimStart().StartsWith("{"))
                 return path;
-            var home = Environment.GetEnvironmentVariable("ELDADOR_HOME");
-            if (String.IsNullOrEmpty(home))
-                home = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".eldador");
-            var tag = Path.Combine(home, "tags", Path.GetFileNameWithoutExtension(path) + ".ndef");
+            // The phone has made ELDADOR_HOME the app's home before any tag comes near it.
+            var tag = Path.Combine(Environment.GetEnvironmentVariable("ELDADOR_HOME"), "tags", Path.GetFileNameWithoutExtension(path) + ".ndef");
             if (File.Exists(tag) && File.GetLastWriteTimeUtc(tag) >= File.GetLastWriteTimeUtc(path))
                 return tag;
 
