@@ -67,6 +67,14 @@ namespace EldaDor
         }
 
         /// <summary>
+        /// The old version's pages reach their view models and services here, through the one container.
+        /// </summary>
+        public static SensorDetailsViewModel SensorDetailsVm => GetService<SensorDetailsViewModel>();
+        public static ScanBleViewModel ScanBleVm => GetService<ScanBleViewModel>();
+        public static IOemHelper OemHelper => GetService<IOemHelper>();
+        public static INavigationService NavigationServiceInstance => GetService<INavigationService>();
+
+        /// <summary>
         /// Gets or sets the height of the display.
         /// </summary>
         /// <value>
@@ -172,6 +180,8 @@ namespace EldaDor
                 serviceCollection.TryAddSingleton<IOemHelper, OemHelperBelmetec>();
                 serviceCollection.AddSingleton<AppShellViewModel>();
                 serviceCollection.AddSingleton<ScanBleViewModel>();
+                serviceCollection.AddSingleton<SensorDetailsViewModel>();
+                serviceCollection.AddSingleton<INavigationService, NavigationService>();
 
                 // Ioc.Default accepts a provider only once; a second App instance lands in the
                 // catch and keeps the first provider. On any failure here the error is only

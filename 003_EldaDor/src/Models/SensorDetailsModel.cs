@@ -124,6 +124,7 @@ namespace EldaDor.Models
         public int ShockDetailsCount => _glogSensorModel?.ShockEventDetailsCount ?? 0;
         public bool HasActivityEvents => _glogSensorModel?.HasAliveEvents ?? false;
         public bool HasTemperatureEvents => _glogSensorModel?.HasTemperatureEvents ?? false;
+        public bool HasRotationalSpeedEvents => false; // the sensor data holds no rotational speed events
         public int TemperatureEventsCount => _glogSensorModel?.LogfileTemperatureEventsCount ?? 0;
         public bool HasHumidityEvents => _glogSensorModel?.HasHumidityEvents ?? false;
         public int HumidityEventsCount => _glogSensorModel?.LogfileHumidityEventsCount ?? 0;

@@ -89,7 +89,7 @@ namespace EldaDor.Pages
                 }
 
                 // Any failure here skips the remaining steps and ends in the alert below.
-                await _sensorDetailsVm.GetSensorDataAsync(_historyRecord.SensorType, _historyRecord.GuidD, _historyRecord.EnteredPin);
+                await _sensorDetailsVm.GetSensorData(_historyRecord.SensorType, _historyRecord.GuidD, _historyRecord.EnteredPin, _historyRecord.WithCloudConnection(), _historyRecord.IsUploaded, _historyRecord.LocationAddress);
 
                 SetToolbarItemIsEnabled(Strings.MenuSendEmail, true);
 
@@ -215,7 +215,7 @@ namespace EldaDor.Pages
 
                     if (hasTemperatureEvents)
                     {
-                        eventPages.Add(new SensorDetailsTemperatureEventsPage
+                        eventPages.Add(new Modeless.SensorDetailsTemperatureEventsPage(App.SensorDetailsVm.ShowDetailsSummaryExecute, new SensorDetailsTemperatureEventsViewModel(App.SensorDetailsVm.SensorDetails))
                         {
                             IconImageSource = Device.RuntimePlatform == Device.iOS ? ImageSource.FromFile("TabIconTemperature.png") : null
                         });

@@ -91,7 +91,7 @@ namespace EldaDor.ViewModels.Pages
         #endregion private methods
 
         #region Properties
-        public ScanBlePopupPage Page { private get; set; }
+        public dynamic Page { private get; set; }
         public ICommand BleItemTappedCommand { get; }
         public ICommand BleItemsRefreshCommand { get; }
         public Command ReadMultipleCommand { get; }

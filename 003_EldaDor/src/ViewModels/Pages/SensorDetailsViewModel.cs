@@ -9,6 +9,7 @@ using DataModel.Interfaces;
 using EldaDor.Helpers;
 using EldaDor.Interfaces;
 using EldaDor.Models;
+using EldaDor.ViewModels.Items;
 using EldaDor.Pages.Modeless;
 using EldaDor.Pages.Popup;
 using EldaDor.Services;
@@ -64,7 +65,7 @@ namespace EldaDor.ViewModels.Pages
         /// <summary>
         /// Bottom page reference required to change different tab pages.
         /// </summary>
-        public BottomTabbedPage Page { private get; set; }
+        public TabbedPage Page { private get; set; }
 
         /// <summary>
         /// Command to send an email.
@@ -214,6 +215,13 @@ namespace EldaDor.ViewModels.Pages
         public bool ShowEventStatus => _sensorDetails.DisplayPin.CompareExt(_sensorDetails.EnteredPin);
 
         public bool ShowGuid => false;
+
+        /// <summary>
+        /// The old summary's maintenance list; this version's sensor data holds no maintenance entries.
+        /// </summary>
+        public List<MaintenanceInfoViewModel> MaintenanceInfos { get; } = new List<MaintenanceInfoViewModel>();
+
+        public string HeaderMaintenanceInfos => Strings.HeaderMaintenanceInfos;
 
         public async Task GetSensorData(SensorType sensorType, string guidD, string enteredPin, 
                                         bool withCloudConnection, bool isUploaded, 
