@@ -13,7 +13,7 @@ using Xunit;
 
 namespace EldaDor.Tests
 {
-    /// <summary>Needs the nginx WebDAV server of .ci/webdav.conf (started by .ci/run) at PhoneFixture.CloudServer.</summary>
+    /// <summary>Uploads to the WebDAV server at PhoneFixture.CloudServer: ELDADOR_WEBDAV, else the nginx the fixture starts.</summary>
     [Collection("phone")]
     public class CloudTests
     {

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -11,11 +14,43 @@ namespace EldaDor.Tests
     /// </summary>
     public sealed class PhoneFixture : IDisposable
     {
+        private readonly Process _webDav;
+
         public PhoneFixture()
         {
+            if (Environment.GetEnvironmentVariable("ELDADOR_WEBDAV") == null)
+                _webDav = StartWebDav();
             Home = Directory.CreateTempSubdirectory("eldador-phone-").FullName;
             Phone = new Phone.Phone(Home);
             StartScreen = Phone.Start();
+        }
+
+        /// <summary>
+        /// Debian's nginx with .ci/webdav.conf in a temp prefix on a free port, named by ELDADOR_WEBDAV before the phone
+        /// starts (it sets the cloud server of its new home from it); waits until it listens.
+        /// </summary>
+        private static Process StartWebDav()
+        {
+            var prefix = Directory.CreateTempSubdirectory("eldador-dav-").FullName;
+            Directory.CreateDirectory(Path.Combine(prefix, "dav"));
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var conf = Path.Combine(prefix, "webdav.conf");
+            File.WriteAllText(conf, File.ReadAllText(Path.Combine(Examples(), "..", ".ci", "webdav.conf")).Replace(":8642", ":" + port));
+            var nginx = Process.Start("/usr/sbin/nginx", new[] { "-p", prefix, "-c", conf });
+            Environment.SetEnvironmentVariable("ELDADOR_WEBDAV", "http://127.0.0.1:" + port);
+            for (var tries = 0; tries < 100; tries++, System.Threading.Thread.Sleep(100))
+                try
+                {
+                    new TcpClient("127.0.0.1", port).Dispose();
+                    break;
+                }
+                catch (SocketException)
+                {
+                }
+            return nginx;
         }
 
         public static string CloudServer => global::Phone.Phone.CloudServer;
@@ -59,6 +94,7 @@ namespace EldaDor.Tests
         public void Dispose()
         {
             Phone.Dispose();
+            _webDav?.Kill();
         }
     }
 
