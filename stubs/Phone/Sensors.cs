@@ -26,29 +26,43 @@ namespace Phone
 
         /// <summary>
         /// The tag for `nfc file`: a raw NDEF file as it is; a sensor's JSON (as JsonSerialize or the .glog
-        /// export write it) becomes the tag ELDADOR_HOME/tags/name.ndef, written again only when the JSON is newer.
+        /// export write it) gives the sensor's tag (Tag).
         /// </summary>
         public static String TagFile(String file)
         {
             var path = Path.GetFullPath(file);
-            if (!File.ReadAllText(path).TrimStart().StartsWith("{"))
-                return path;
-            // The phone has made ELDADOR_HOME the app's home before any tag comes near it.
-            var tag = Path.Combine(Environment.GetEnvironmentVariable("ELDADOR_HOME"), "tags", Path.GetFileNameWithoutExtension(path) + ".ndef");
-            if (File.Exists(tag) && File.GetLastWriteTimeUtc(tag) >= File.GetLastWriteTimeUtc(path))
-                return tag;
+            var json = File.ReadAllText(path);
+            return json.TrimStart().StartsWith("{") ? Tag(ReadSensorData(json, path), path) : path;
+        }
 
-            // The tag holds the sensor's record, encoded as the plugin encodes NDEF messages.
-            var data = ReadSensorData(File.ReadAllText(path), path);
+        /// <summary>
+        /// The sensor's tag ELDADOR_HOME/tags/id.ndef, which holds its data for NFC and BLE alike; written from
+        /// data only when it is missing or older than file.
+        /// </summary>
+        private static String Tag(ISensorData data, String file)
+        {
+            // The phone has made ELDADOR_HOME the app's home before any tag comes near it.
+            var tag = Path.Combine(Environment.GetEnvironmentVariable("ELDADOR_HOME"), "tags", data.Info.SensorId + ".ndef");
+            if (File.Exists(tag) && File.GetLastWriteTimeUtc(tag) >= File.GetLastWriteTimeUtc(file))
+                return tag;
             Directory.CreateDirectory(Path.GetDirectoryName(tag));
-            File.WriteAllBytes(tag, NdefMessage.Encode(new[] { new NfcRecordInfo(NdefTypeNameFormat.NFCWellKnown, data.SensorType.GetRecordTypeAsString(), data.GetAllPayloadBytes(true)) }));
+            WriteTag(tag, data);
             return tag;
+        }
+
+        /// <summary>The tag holds the sensor's record, encoded as the plugin encodes NDEF messages.</summary>
+        internal static void WriteTag(String tag, ISensorData data)
+        {
+            File.WriteAllBytes(tag, NdefMessage.Encode(new[] { new NfcRecordInfo(NdefTypeNameFormat.NFCWellKnown, data.SensorType.GetRecordTypeAsString(), data.GetAllPayloadBytes(true)) }));
+            // A tag in the field shows what the sensor took in over BLE.
+            if (tag == _tagInField)
+                TagEntered(tag);
         }
 
         /// <summary>
         /// `ble file`: {"sensors":[{"data":"x.json" or {...}, "name", "rssi", "temperature", "humidity", "battery",
         /// "bleActive", "lastRead"}]}. Listed sensors come into range (a known sensor id keeps its state and only
-        /// advertises its new values); sensors no longer listed leave range.
+        /// advertises its new values); sensors no longer listed leave range. A sensor keeps its data in its tag (Tag).
         /// </summary>
         public static void LoadBle(String file)
         {
@@ -62,7 +76,7 @@ namespace Phone
                     var dataFile = data.ValueKind == JsonValueKind.String ? Path.Combine(directory, data.GetString()) : file;
                     var sensorData = ReadSensorData(data.ValueKind == JsonValueKind.String ? File.ReadAllText(dataFile) : data.GetRawText(), dataFile);
                     if (!Known.TryGetValue(sensorData.Info.SensorId, out var sensor))
-                        Known[sensorData.Info.SensorId] = sensor = new BleSensor(sensorData);
+                        Known[sensorData.Info.SensorId] = sensor = new BleSensor(Tag(sensorData, dataFile));
                     lock (sensor)
                     {
                         sensor.Name = entry.TryGetProperty("name", out var name) ? name.GetString() : null;
@@ -115,9 +129,8 @@ namespace Phone
             var written = ReadTag(tag);
             if (read == null || written == null || read.NdefType != written.NdefType)
                 return;
-            var type = read.NdefType.GetSensorTypeFromRecordTypeString();
-            var data = new GlogReader(read.NdefPayload, type).GetSensorData(type, false);
-            var configuration = new GlogReader(written.NdefPayload, type).GetSensorData(type, true);
+            var data = Decode(read, false);
+            var configuration = Decode(written, true);
             if (data == null || configuration == null)
                 return;
             var info = configuration.Info.Raw;
@@ -131,11 +144,20 @@ namespace Phone
             if (shock.writeMask?.HasFlag(ShockWriteFlags.Duration) == true)
                 data.Shock.Raw.duration = shock.duration;
             data.Shock.Raw.powerdown = shock.powerdown;
-            File.WriteAllBytes(tag, NdefMessage.Encode(new[] { new NfcRecordInfo(read.NdefTnf, read.NdefType, data.GetAllPayloadBytes(true)) }));
+            WriteTag(tag, data);
+            foreach (var sensor in InRange)
+                sensor.Advertise();
+        }
+
+        /// <summary>The sensor data of a tag's record; null when it holds none.</summary>
+        internal static ISensorData Decode(NfcRecordInfo record, Boolean configurationOnly)
+        {
+            var type = record.NdefType.GetSensorTypeFromRecordTypeString();
+            return new GlogReader(record.NdefPayload, type).GetSensorData(type, configurationOnly);
         }
 
         /// <summary>The first record of the tag's NDEF message, as the plugin decodes it; null if none.</summary>
-        private static NfcRecordInfo ReadTag(String tag)
+        internal static NfcRecordInfo ReadTag(String tag)
         {
             try
             {
@@ -157,20 +179,22 @@ namespace Phone
     }
 
     /// <summary>
-    /// A BLE sensor: keeps its data and answers the app's GATT exchange (DataModel.Ble.CommonGattRxTx) on the
+    /// A BLE sensor: keeps its data in its tag file and answers the app's GATT exchange (DataModel.Ble.CommonGattRxTx) on the
     /// command and response characteristics; advertises ExtendedAdvertisementData and its name.
     /// </summary>
     public sealed class BleSensor
     {
         private const Byte StatusFailed = CommonGattRxTx.StatusOk + 1;
         private readonly BleCharacteristic _response;
+        private readonly String _tag;
         private MemoryStream _configuration;
         private Int32 _configurationLength;
         private Int32 _sent;
 
-        public BleSensor(ISensorData data)
+        public BleSensor(String tag)
         {
-            Data = data;
+            _tag = tag;
+            var data = Data;
             var command = new BleCharacteristic(CommonGattRxTx.CommandCharacteristicId, false, true, false);
             _response = new BleCharacteristic(CommonGattRxTx.ResponseCharacteristicId, false, false, true);
             command.Written += (characteristic, bytes) => OnCommand(bytes);
@@ -185,7 +209,8 @@ namespace Phone
 
         public BlePeripheral Peripheral { get; }
 
-        public ISensorData Data { get; private set; }
+        /// <summary>What the sensor's tag holds now.</summary>
+        public ISensorData Data => Sensors.Decode(Sensors.ReadTag(_tag), false);
 
         public String SensorId => Data.Info.SensorId;
 
@@ -312,7 +337,7 @@ namespace Phone
             data.Info.Raw.sensorID = SensorId;
             data.Info.Raw.version = Data.Info.Raw.version;
             data.Info.FirmwareRelease = Data.Info.FirmwareRelease;
-            Data = data;
+            Sensors.WriteTag(_tag, data);
             Name = null;
             Advertise();
         }
