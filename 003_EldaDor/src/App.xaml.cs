@@ -13,7 +13,6 @@ namespace EldaDor
     using Language;
     using Logging;
     using Microsoft.Extensions.DependencyInjection;
-    using Microsoft.Extensions.DependencyInjection.Extensions;
     using Plugin.BackgroundService;
     using Plugin.BLE;
     using System;
@@ -177,7 +176,6 @@ namespace EldaDor
                 serviceCollection.AddSingleton<INfcService, NfcService>();
                 serviceCollection.AddSingleton<ISensorDataService, SensorDataService>();
                 serviceCollection.AddSingleton<IHtmlChartService, HtmlChartService>();
-                serviceCollection.TryAddSingleton<IOemHelper, OemHelperBelmetec>();
                 serviceCollection.AddSingleton<AppShellViewModel>();
                 serviceCollection.AddSingleton<ScanBleViewModel>();
                 serviceCollection.AddSingleton<SensorDetailsViewModel>();

@@ -16,16 +16,9 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
-        public String Label { get; set; }
-        public String Icon { get; set; }
-        public String RoundIcon { get; set; }
-        public String Theme { get; set; }
-        public String Name { get; set; }
         public Boolean MainLauncher { get; set; }
         public Boolean Exported { get; set; }
-        public ConfigChanges ConfigurationChanges { get; set; }
         public LaunchMode LaunchMode { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
     }
 
     public class Application : Context
@@ -39,8 +32,6 @@ namespace Android.App
         public static Context Context => Instance;
 
         public override String PackageName => _packageName;
-
-        public override Context ApplicationContext => this;
 
         /// <summary>
         /// A context that is not an activity starts activities only in a new task.
@@ -103,10 +94,6 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnDestroy()
-        {
-        }
-
         protected virtual void OnNewIntent(Intent intent)
         {
         }
@@ -131,7 +118,6 @@ namespace Android.App
 
         internal void PerformStop() => OnStop();
 
-        internal void PerformDestroy() => OnDestroy();
 
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
     }
@@ -147,7 +133,6 @@ namespace Android.App
         public void CallActivityOnResume(Activity activity) => activity.PerformResume();
         public void CallActivityOnPause(Activity activity) => activity.PerformPause();
         public void CallActivityOnStop(Activity activity) => activity.PerformStop();
-        public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
         public void CallActivityOnNewIntent(Activity activity, Intent intent) => activity.PerformNewIntent(intent);
 
         /// <summary>

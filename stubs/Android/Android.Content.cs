@@ -56,12 +56,6 @@ namespace Android.Content
 
         public Bundle Extras { get; } = new Bundle();
 
-        public Intent SetAction(String action)
-        {
-            Action = action;
-            return this;
-        }
-
         public Intent SetData(Android.Net.Uri data)
         {
             Data = data;
@@ -79,8 +73,6 @@ namespace Android.Content
             Extras.PutString(name, value);
             return this;
         }
-
-        public Boolean HasExtra(String name) => Extras.ContainsKey(name);
 
         public String GetStringExtra(String name) => Extras.GetString(name);
 
@@ -102,8 +94,6 @@ namespace Android.Content
         public static event EventHandler<Intent> ActivityStarted;
 
         public virtual String PackageName => Android.App.Application.Context.PackageName;
-
-        public virtual Context ApplicationContext => Android.App.Application.Context;
 
         public PackageManager PackageManager => PackageManager.Current;
 
@@ -132,17 +122,11 @@ namespace Android.Content
 
         public String[] Categories { get; set; }
 
-        public String DataMimeType { get; set; }
-
         public String DataScheme { get; set; }
 
         public String DataHost { get; set; }
 
-        public String DataPath { get; set; }
-
         public String DataPathPrefix { get; set; }
-
-        public Int32 Priority { get; set; }
     }
 }
 
@@ -154,26 +138,8 @@ namespace Android.Content.PM
         Granted = 0
     }
 
-    [Flags]
-    public enum ConfigChanges
-    {
-        Orientation = 0x80,
-        ScreenLayout = 0x100,
-        UiMode = 0x200,
-        ScreenSize = 0x400,
-        SmallestScreenSize = 0x800
-    }
-
-    public enum ScreenOrientation
-    {
-        Unspecified = -1,
-        Landscape = 0,
-        Portrait = 1
-    }
-
     /// <summary>
-    /// Knows which activity handles which intent action: the system settings screens of a phone,
-    /// plus what the phone adds or removes.
+    /// Knows which activity handles which intent action: the system settings screens of a phone.
     /// </summary>
     public class PackageManager : Java.Lang.Object
     {
@@ -191,22 +157,9 @@ namespace Android.Content.PM
             _handlers[Intent.ActionView] = new ComponentName("com.android.browser", "BrowserActivity");
         }
 
-        public void AddHandler(String action, ComponentName component)
-        {
-            lock (_handlers)
-                _handlers[action] = component;
-        }
-
-        public void RemoveHandler(String action)
-        {
-            lock (_handlers)
-                _handlers.Remove(action);
-        }
-
         internal ComponentName Resolve(Intent intent)
         {
-            lock (_handlers)
-                return intent.Action != null && _handlers.TryGetValue(intent.Action, out ComponentName component) ? component : null;
+            return intent.Action != null && _handlers.TryGetValue(intent.Action, out ComponentName component) ? component : null;
         }
     }
 }

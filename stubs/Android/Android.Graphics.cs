@@ -21,9 +21,6 @@ namespace Android.Graphics
         public Byte G { get; }
         public Byte B { get; }
 
-        public Int32 ToArgb() => A << 24 | R << 16 | G << 8 | B;
-
-        public override String ToString() => "#" + ToArgb().ToString("X8");
     }
 
     public class PorterDuff
@@ -39,14 +36,8 @@ namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object
     {
-        public Color? FilterColor { get; private set; }
-
-        public PorterDuff.Mode? FilterMode { get; private set; }
-
         public void SetColorFilter(Color color, PorterDuff.Mode mode)
         {
-            FilterColor = color;
-            FilterMode = mode;
         }
     }
 }

@@ -23,8 +23,6 @@ namespace Android.Net
             _text = text;
         }
 
-        public String Scheme => _text.IndexOf(':') > 0 ? _text.Substring(0, _text.IndexOf(':')) : null;
-
         public static Uri Parse(String text) => new Uri(text);
 
         /// <summary>

@@ -79,12 +79,6 @@ namespace Android.OS
             SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(main));
         }
 
-        public static Looper MyLooper()
-        {
-            Looper main = MainLooper;
-            return main.IsCurrentThread ? main : null;
-        }
-
         public void Post(Action action, TimeSpan delay)
         {
             lock (_queue)

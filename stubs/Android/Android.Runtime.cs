@@ -12,8 +12,6 @@ namespace Android.Runtime
     public sealed class PreserveAttribute : Attribute
     {
         public Boolean AllMembers { get; set; }
-
-        public Boolean Conditional { get; set; }
     }
 
     public static class ResourceIdManager

@@ -1,6 +1,5 @@
 // Stands in for Android.Views and Android.Views.InputMethods of Mono.Android: views, window, soft keyboard.
 using System;
-using System.Collections.Generic;
 using Android.OS;
 
 namespace Android.Views
@@ -9,61 +8,25 @@ namespace Android.Views
     {
         internal Window AttachedWindow { get; set; }
 
-        public ViewGroup Parent { get; internal set; }
-
         /// <summary>
         /// The token of the window the view is attached to; null when detached.
         /// </summary>
-        public IBinder WindowToken => (AttachedWindow ?? Parent?.WindowWithin)?.Token;
+        public IBinder WindowToken => AttachedWindow?.Token;
 
-        public Boolean RequestFocus()
-        {
-            Window window = AttachedWindow ?? Parent?.WindowWithin;
-            if (window == null)
-                return false;
-            window.CurrentFocus = this;
-            return true;
-        }
-
+        // The phone gives no view the focus.
         public void ClearFocus()
         {
-            Window window = AttachedWindow ?? Parent?.WindowWithin;
-            if (window != null && (window.CurrentFocus == this || this is ViewGroup group && group.Contains(window.CurrentFocus)))
-                window.CurrentFocus = null;
         }
     }
 
+    /// <summary>
+    /// A view group the phone never fills: views are not drawn.
+    /// </summary>
     public class ViewGroup : View
     {
-        private readonly List<View> _children = new List<View>();
+        public Int32 ChildCount => 0;
 
-        public Int32 ChildCount => _children.Count;
-
-        internal Window WindowWithin => AttachedWindow ?? Parent?.WindowWithin;
-
-        public View GetChildAt(Int32 index) => index >= 0 && index < _children.Count ? _children[index] : null;
-
-        public void AddView(View child)
-        {
-            _children.Add(child);
-            child.Parent = this;
-        }
-
-        public void RemoveView(View child)
-        {
-            if (_children.Remove(child))
-                child.Parent = null;
-        }
-
-        internal Boolean Contains(View view)
-        {
-            for (View v = view; v != null; v = v.Parent)
-            {
-                if (v == this)
-                    return true;
-            }
-            return false;
-        }
+        public View GetChildAt(Int32 index) => null;
     }
 
     public class Window : Java.Lang.Object
@@ -81,7 +44,7 @@ namespace Android.Views
 
         public ViewGroup DecorView { get; }
 
-        public View CurrentFocus { get; internal set; }
+        public View CurrentFocus { get; }
     }
 }
 
@@ -100,19 +63,8 @@ namespace Android.Views.InputMethods
         internal static InputMethodManager Current { get; } = new InputMethodManager();
 
         /// <summary>
-        /// Whether the soft keyboard is on the screen (the phone shows it while a field is typed in).
+        /// Hides the keyboard of the window the token belongs to; the phone shows no keyboard.
         /// </summary>
-        public Boolean IsSoftInputShown { get; set; }
-
-        /// <summary>
-        /// Hides the keyboard of the window the token belongs to; a null token changes nothing.
-        /// </summary>
-        public Boolean HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
-        {
-            if (windowToken == null || !IsSoftInputShown)
-                return false;
-            IsSoftInputShown = false;
-            return true;
-        }
+        public Boolean HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => false;
     }
 }

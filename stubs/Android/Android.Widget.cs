@@ -51,9 +51,9 @@ namespace Android.Widget
     {
         public Single TextSize { get; set; } = 14;
 
-        public Color CurrentTextColor { get; private set; } = Color.Black;
-
-        public void SetTextColor(Color color) => CurrentTextColor = color;
+        public void SetTextColor(Color color)
+        {
+        }
     }
 
     public class Button : TextView

@@ -18,17 +18,15 @@ namespace GoogleVisionBarCodeScanner
     {
         private static BarcodeFormats _formats = BarcodeFormats.QRCode;
 
-        /// <summary>Whether the camera views detect codes; read by the phone.</summary>
+        /// <summary>Whether the camera views detect codes; read by CameraView.</summary>
         public static bool IsScanning { get; private set; } = true;
-
-        /// <summary>Whether the camera's torch is on; read by the phone.</summary>
-        public static bool IsTorchOn { get; private set; }
 
         public static void SetSupportBarcodeFormat(BarcodeFormats formats) => _formats = formats;
 
         public static void SetIsScanning(bool isScanning) => IsScanning = isScanning;
 
-        public static void ToggleFlashlight() => IsTorchOn = !IsTorchOn;
+        // The phone shows no camera light.
+        public static void ToggleFlashlight() { }
 
         public static async Task<bool> AskForRequiredPermission() =>
             await Permissions.RequestAsync<Permissions.Camera>() == PermissionStatus.Granted;

@@ -195,8 +195,8 @@ namespace Phone
         {
             _tag = tag;
             var data = Data;
-            var command = new BleCharacteristic(CommonGattRxTx.CommandCharacteristicId, false, true, false);
-            _response = new BleCharacteristic(CommonGattRxTx.ResponseCharacteristicId, false, false, true);
+            var command = new BleCharacteristic(CommonGattRxTx.CommandCharacteristicId, true, false);
+            _response = new BleCharacteristic(CommonGattRxTx.ResponseCharacteristicId, false, true);
             command.Written += (characteristic, bytes) => OnCommand(bytes);
             Peripheral = new BlePeripheral(new Guid("00000000-0000-0000-0000-" + data.Info.SensorId), data.Info.CustomerText,
                 new BleService(CommonGattRxTx.ServiceId, command, _response));

@@ -53,28 +53,10 @@ namespace Plugin.BLE.Abstractions
 
         public byte[] Data { get; }
     }
-
-    public struct ConnectParameters
-    {
-        public ConnectParameters(bool autoConnect = false, bool forceBleTransport = false)
-        {
-            AutoConnect = autoConnect;
-            ForceBleTransport = forceBleTransport;
-        }
-
-        public bool AutoConnect { get; }
-
-        public bool ForceBleTransport { get; }
-    }
 }
 
 namespace Plugin.BLE.Abstractions.Contracts
 {
-    public enum ScanMode
-    {
-        Passive, LowPower, Balanced, LowLatency
-    }
-
     public interface IBluetoothLE
     {
         bool IsAvailable { get; }
@@ -90,21 +72,16 @@ namespace Plugin.BLE.Abstractions.Contracts
     {
         int ScanTimeout { get; set; }
 
-        ScanMode ScanMode { get; set; }
-
         bool IsScanning { get; }
 
         event EventHandler<DeviceEventArgs> DeviceDiscovered;
-
-        event EventHandler ScanTimeoutElapsed;
 
         Task StartScanningForDevicesAsync(Guid[] serviceUuids = null, Func<IDevice, bool> deviceFilter = null,
             bool allowDuplicatesKey = false, CancellationToken cancellationToken = default);
 
         Task StopScanningForDevicesAsync();
 
-        Task ConnectToDeviceAsync(IDevice device, ConnectParameters connectParameters = default,
-            CancellationToken cancellationToken = default);
+        Task ConnectToDeviceAsync(IDevice device, CancellationToken cancellationToken = default);
 
         Task DisconnectDeviceAsync(IDevice device);
     }
@@ -120,8 +97,6 @@ namespace Plugin.BLE.Abstractions.Contracts
         IReadOnlyList<AdvertisementRecord> AdvertisementRecords { get; }
 
         Task<IService> GetServiceAsync(Guid id, CancellationToken cancellationToken = default);
-
-        Task<int> RequestMtuAsync(int requestValue);
     }
 
     public interface IService
@@ -137,15 +112,11 @@ namespace Plugin.BLE.Abstractions.Contracts
 
         byte[] Value { get; }
 
-        bool CanRead { get; }
-
         bool CanWrite { get; }
 
         bool CanUpdate { get; }
 
         event EventHandler<CharacteristicUpdatedEventArgs> ValueUpdated;
-
-        Task<byte[]> ReadAsync(CancellationToken cancellationToken = default);
 
         Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default);
 
@@ -164,7 +135,7 @@ namespace Plugin.BLE
 
     /// <summary>
     /// The phone's radio: the adapter the app scans and connects with, and the static calls by
-    /// which the phone brings peripherals into range, takes them away and switches the radio.
+    /// which the phone brings peripherals into range and takes them away.
     /// </summary>
     public sealed class BleRadio : IBluetoothLE, IAdapter
     {
@@ -201,42 +172,15 @@ namespace Plugin.BLE
             peripheral.SetConnected(false);
         }
 
-        /// <summary>
-        /// Switches the radio; switching it off ends a scan and every connection. Raises StateChanged.
-        /// </summary>
-        public static void SetState(bool isAvailable, bool isOn)
-        {
-            BlePeripheral[] inRange;
-            lock (Current._gate)
-            {
-                Current.IsAvailable = isAvailable;
-                Current.IsOn = isAvailable && isOn;
-                if (!Current.IsOn)
-                {
-                    Current._scan?.Cancel();
-                    Current._scan = null;
-                }
-                inRange = Current._inRange.ToArray();
-            }
-            if (!Current.IsOn)
-            {
-                foreach (var peripheral in inRange)
-                    peripheral.SetConnected(false);
-            }
-            Current.StateChanged?.Invoke(Current, new BluetoothStateChangedArgs());
-        }
+        public bool IsAvailable => true;
 
-        public bool IsAvailable { get; private set; } = true;
-
-        public bool IsOn { get; private set; } = true;
+        public bool IsOn => true;
 
         public IAdapter Adapter => this;
 
         public event EventHandler<BluetoothStateChangedArgs> StateChanged;
 
         public int ScanTimeout { get; set; } = 10000;
-
-        public ScanMode ScanMode { get; set; } = ScanMode.LowPower;
 
         public bool IsScanning
         {
@@ -251,8 +195,6 @@ namespace Plugin.BLE
 
         public event EventHandler<DeviceEventArgs> DeviceDiscovered;
 
-        public event EventHandler ScanTimeoutElapsed;
-
         /// <summary>
         /// Reports each peripheral in range (and again whenever its advertisement changes) until
         /// the scan timeout, a stop or the token ends the scan; completes when the scan ends.
@@ -264,7 +206,7 @@ namespace Plugin.BLE
             BlePeripheral[] inRange;
             lock (_gate)
             {
-                if (_scan != null || !IsOn)
+                if (_scan != null)
                     return;
                 _scan = scan;
                 _scanFilter = device => (serviceUuids == null || serviceUuids.Length == 0 ||
@@ -275,13 +217,11 @@ namespace Plugin.BLE
             foreach (var peripheral in inRange)
                 Report(peripheral);
 
-            var timedOut = false;
             using (var scanOrCaller = CancellationTokenSource.CreateLinkedTokenSource(scan.Token, cancellationToken))
             {
                 try
                 {
                     await Task.Delay(ScanTimeout, scanOrCaller.Token).ConfigureAwait(false);
-                    timedOut = true;
                 }
                 catch (OperationCanceledException)
                 {
@@ -292,8 +232,6 @@ namespace Plugin.BLE
                 if (_scan == scan)
                     _scan = null;
             }
-            if (timedOut)
-                ScanTimeoutElapsed?.Invoke(this, System.EventArgs.Empty);
         }
 
         public Task StopScanningForDevicesAsync()
@@ -306,15 +244,14 @@ namespace Plugin.BLE
             return Task.CompletedTask;
         }
 
-        public Task ConnectToDeviceAsync(IDevice device, ConnectParameters connectParameters = default,
-            CancellationToken cancellationToken = default)
+        public Task ConnectToDeviceAsync(IDevice device, CancellationToken cancellationToken = default)
         {
             return Task.Run(() =>
             {
                 var peripheral = (BlePeripheral)device;
                 lock (_gate)
                 {
-                    if (!IsOn || !_inRange.Contains(peripheral))
+                    if (!_inRange.Contains(peripheral))
                         throw new InvalidOperationException($"Device {device.Id} is not in range");
                 }
                 peripheral.SetConnected(true);
@@ -380,11 +317,6 @@ namespace Plugin.BLE
 
         public IReadOnlyList<AdvertisementRecord> AdvertisementRecords { get; private set; } = new AdvertisementRecord[0];
 
-        /// <summary>
-        /// The largest MTU the peripheral accepts.
-        /// </summary>
-        public int Mtu { get; set; } = 517;
-
         internal IReadOnlyList<BleService> Services { get; }
 
         internal bool IsConnected => _connected;
@@ -423,11 +355,6 @@ namespace Plugin.BLE
             // Services are discovered over a connection only.
             return Task.FromResult<IService>(_connected ? Services.FirstOrDefault(service => service.Id == id) : null);
         }
-
-        public Task<int> RequestMtuAsync(int requestValue)
-        {
-            return Task.FromResult(Math.Min(requestValue, Mtu));
-        }
     }
 
     public class BleService : IService
@@ -458,10 +385,9 @@ namespace Plugin.BLE
         private Task _notifications = Task.CompletedTask;
         private volatile bool _updating;
 
-        public BleCharacteristic(Guid id, bool canRead, bool canWrite, bool canUpdate)
+        public BleCharacteristic(Guid id, bool canWrite, bool canUpdate)
         {
             Id = id;
-            CanRead = canRead;
             CanWrite = canWrite;
             CanUpdate = canUpdate;
         }
@@ -471,8 +397,6 @@ namespace Plugin.BLE
         public Guid Id { get; }
 
         public byte[] Value { get; private set; } = new byte[0];
-
-        public bool CanRead { get; }
 
         public bool CanWrite { get; }
 
@@ -484,15 +408,6 @@ namespace Plugin.BLE
         /// The bytes the app wrote, handed to the phone's device on a worker thread.
         /// </summary>
         public event Action<BleCharacteristic, byte[]> Written;
-
-        public Task<byte[]> ReadAsync(CancellationToken cancellationToken = default)
-        {
-            if (!CanRead)
-                throw new InvalidOperationException("Characteristic does not support read");
-            if (!Device.IsConnected)
-                throw new InvalidOperationException("Device is not connected");
-            return Task.FromResult(Value);
-        }
 
         public Task<bool> WriteAsync(byte[] data, CancellationToken cancellationToken = default)
         {

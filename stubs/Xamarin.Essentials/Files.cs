@@ -9,12 +9,9 @@ namespace Xamarin.Essentials
         public FileBase(string fullPath, string contentType = null)
         {
             FullPath = fullPath;
-            ContentType = contentType;
         }
 
         public string FullPath { get; }
-
-        public string ContentType { get; }
 
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
 

@@ -13,9 +13,9 @@ namespace Xamarin.Essentials
 
     public class GeolocationRequest
     {
-        public GeolocationRequest(GeolocationAccuracy accuracy) => DesiredAccuracy = accuracy;
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
+        public GeolocationRequest(GeolocationAccuracy accuracy)
+        {
+        }
     }
 
     public class Location

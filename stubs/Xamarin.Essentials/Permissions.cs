@@ -1,6 +1,4 @@
-// Stands in for Xamarin.Essentials.Permissions and PermissionStatus: granted unless the phone's user denies them.
-using System.Collections.Generic;
-using System.Linq;
+// Stands in for Xamarin.Essentials.Permissions and PermissionStatus: the phone's user grants every permission.
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -14,24 +12,6 @@ namespace Xamarin.Essentials
 
     public static class Permissions
     {
-        private static readonly HashSet<string> DeniedNames = new HashSet<string>();
-        private static readonly HashSet<string> RequestedNames = new HashSet<string>();
-
-        /// <summary>
-        /// The phone's user denies (or grants again) a permission, named by its class (LocationWhenInUse,
-        /// StorageRead, Camera, ...) or, on Android, by one of its android.permission names.
-        /// </summary>
-        public static void Deny(string name, bool denied = true)
-        {
-            lock (DeniedNames)
-            {
-                if (denied)
-                    DeniedNames.Add(name);
-                else
-                    DeniedNames.Remove(name);
-            }
-        }
-
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
             new TPermission().CheckStatusAsync();
 
@@ -56,67 +36,24 @@ namespace Xamarin.Essentials
             public virtual (string androidPermission, bool isRuntime)[] RequiredPermissions => new (string, bool)[0];
 #endif
 
-            private IEnumerable<string> Names
-            {
-                get
-                {
-                    var names = new List<string> { GetType().Name };
-#if NET
-                    names.AddRange(RequiredPermissions.Select(permission => permission.androidPermission));
-#endif
-                    return names;
-                }
-            }
+            public override Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(PermissionStatus.Granted);
 
-            private bool IsDenied
-            {
-                get
-                {
-                    lock (DeniedNames)
-                        return Names.Any(DeniedNames.Contains);
-                }
-            }
+            public override Task<PermissionStatus> RequestAsync() => CheckStatusAsync();
 
-            public override Task<PermissionStatus> CheckStatusAsync() =>
-                Task.FromResult(IsDenied ? PermissionStatus.Denied : PermissionStatus.Granted);
-
-            public override Task<PermissionStatus> RequestAsync()
-            {
-                lock (DeniedNames)
-                    RequestedNames.Add(GetType().Name);
-                return CheckStatusAsync();
-            }
-
-            // Android asks for a rationale once the user has turned down a request for the permission.
-            public override bool ShouldShowRationale()
-            {
-                lock (DeniedNames)
-                    return RequestedNames.Contains(GetType().Name) && IsDenied;
-            }
+            // Android asks for a rationale only once the user has turned down a request.
+            public override bool ShouldShowRationale() => false;
         }
 
         public class Camera : BasePlatformPermission
         {
-#if NET
-            public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
-                new[] { ("android.permission.CAMERA", true) };
-#endif
         }
 
         public class LocationWhenInUse : BasePlatformPermission
         {
-#if NET
-            public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
-                new[] { ("android.permission.ACCESS_COARSE_LOCATION", true), ("android.permission.ACCESS_FINE_LOCATION", true) };
-#endif
         }
 
         public class StorageRead : BasePlatformPermission
         {
-#if NET
-            public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
-                new[] { ("android.permission.READ_EXTERNAL_STORAGE", true) };
-#endif
         }
     }
 }

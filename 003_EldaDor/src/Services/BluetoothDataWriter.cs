@@ -35,8 +35,8 @@ namespace EldaDor.Services
         protected override async void BleGattRxTxOnSuccess(byte[] readPayloadBytes)
         {
             var sensorModel = new GlogSensorModel(this._sensorType, readPayloadBytes, true);
-            // A sensor already configured is never overwritten; the job ends as NotAllowed without
-            // writing.
+            // A sensor already configured is never overwritten; the job ends as NotInDeliveryCondition
+            // without writing.
             if (sensorModel.IsInDeliveryCondition == false)
             {
                 this.FinishWriteJob(GattRxTxWriteResult.NotInDeliveryCondition);

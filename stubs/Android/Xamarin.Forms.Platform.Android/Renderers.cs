@@ -1,4 +1,5 @@
-// Stands in for ExportRenderer and the renderer base classes of Xamarin.Forms.Platform.Android; never drawn.
+// Stands in for ExportRenderer and the renderer base classes of Xamarin.Forms.Platform.Android; never drawn, so
+// no renderer gets an element or a native control.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -20,12 +21,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
-        {
-            OldElement = oldElement;
-            NewElement = newElement;
-        }
-
         public TElement OldElement { get; }
 
         public TElement NewElement { get; }
@@ -45,26 +40,9 @@ namespace Xamarin.Forms.Platform.Android
     {
         protected VisualElementRenderer(Context context)
         {
-            Context = context;
         }
 
-        public Context Context { get; }
-
-        public TElement Element { get; private set; }
-
-        /// <summary>
-        /// Gives the renderer its element (or a new one), as the platform does when it shows the element.
-        /// </summary>
-        public void SetElement(TElement element)
-        {
-            TElement old = Element;
-            if (old != null)
-                old.PropertyChanged -= OnElementPropertyChanged;
-            Element = element;
-            if (element != null)
-                element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-        }
+        public TElement Element { get; }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
@@ -72,13 +50,6 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementPropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
-        }
-
-        protected override void Dispose(Boolean disposing)
-        {
-            if (disposing && Element != null)
-                Element.PropertyChanged -= OnElementPropertyChanged;
-            base.Dispose(disposing);
         }
     }
 
@@ -88,15 +59,7 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
-        public TNativeView Control { get; private set; }
-
-        protected void SetNativeControl(TNativeView control)
-        {
-            if (Control != null)
-                RemoveView(Control);
-            Control = control;
-            AddView(control);
-        }
+        public TNativeView Control { get; }
     }
 
     public class ProgressBarRenderer : ViewRenderer<ProgressBar, global::Android.Widget.ProgressBar>
@@ -104,26 +67,12 @@ namespace Xamarin.Forms.Platform.Android
         public ProgressBarRenderer(Context context) : base(context)
         {
         }
-
-        protected override void OnElementChanged(ElementChangedEventArgs<ProgressBar> e)
-        {
-            base.OnElementChanged(e);
-            if (e.NewElement != null && Control == null)
-                SetNativeControl(new global::Android.Widget.ProgressBar());
-        }
     }
 
     public class ButtonRenderer : ViewRenderer<Button, global::Android.Widget.Button>
     {
         public ButtonRenderer(Context context) : base(context)
         {
-        }
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
-        {
-            base.OnElementChanged(e);
-            if (e.NewElement != null && Control == null)
-                SetNativeControl(new global::Android.Widget.Button());
         }
     }
 }

@@ -6,17 +6,11 @@ namespace EldaDor.ViewModels.Pages
     public enum AppShellRouting
     {
         ReadSensor,
-        WriteSensor,
-        StopSensor,
         History,
-        LiveView,
-        Settings,
         About,
-        DeveloperTools,
         SensorDetails,
         SensorDetailsDeliveryCondition,
-        ReadMeOssPage,
-        WriteSensorDetailsPage
+        ReadMeOssPage
     }
 
     /// <summary>
