@@ -178,7 +178,8 @@ namespace Plugin.BLE
 
         public IAdapter Adapter => this;
 
-        public event EventHandler<BluetoothStateChangedArgs> StateChanged;
+        // The phone's radio stays on.
+        public event EventHandler<BluetoothStateChangedArgs> StateChanged { add { } remove { } }
 
         public int ScanTimeout { get; set; } = 10000;
 
