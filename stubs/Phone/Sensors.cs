@@ -195,6 +195,7 @@ namespace Phone
         {
             _tag = tag;
             var data = Data;
+            SensorId = data.Info.SensorId;
             var command = new BleCharacteristic(CommonGattRxTx.CommandCharacteristicId, true, false);
             _response = new BleCharacteristic(CommonGattRxTx.ResponseCharacteristicId, false, true);
             command.Written += (characteristic, bytes) => OnCommand(bytes);
@@ -209,10 +210,11 @@ namespace Phone
 
         public BlePeripheral Peripheral { get; }
 
-        /// <summary>What the sensor's tag holds now.</summary>
+        /// <summary>What the sensor's tag holds now (read from the file at each call).</summary>
         public ISensorData Data => Sensors.Decode(Sensors.ReadTag(_tag), false);
 
-        public String SensorId => Data.Info.SensorId;
+        /// <summary>The device's id, which no write changes.</summary>
+        public String SensorId { get; }
 
         /// <summary>The advertised name; null advertises the sensor's customer text.</summary>
         public String Name { get; set; }
@@ -239,11 +241,12 @@ namespace Phone
         {
             lock (this)
             {
+                var data = Data;
                 var extended = new ExtendedAdvertisementData
                 {
-                    BleCommunicationIsActive = BleActive ?? Data.ExtendedData.BleCommunicationIsActive,
-                    Events = EventsSinceLastRead(),
-                    FirmwareRelease = Data.Info.FirmwareRelease ?? 0,
+                    BleCommunicationIsActive = BleActive ?? data.ExtendedData.BleCommunicationIsActive,
+                    Events = EventsSinceLastRead(data),
+                    FirmwareRelease = data.Info.FirmwareRelease ?? 0,
                     LastReadTime = LastReadTime,
                     Temperature = Temperature,
                     Humidity = Humidity,
@@ -251,8 +254,8 @@ namespace Phone
                 };
                 var records = new[]
                 {
-                    new AdvertisementRecord(AdvertisementRecordType.ManufacturerSpecificData, ExtendedAdvertisementData.ToManufacturerData(SensorId, Data.SensorType, extended)),
-                    new AdvertisementRecord(AdvertisementRecordType.CompleteLocalName, Encoding.UTF8.GetBytes(Name ?? Data.Info.CustomerText))
+                    new AdvertisementRecord(AdvertisementRecordType.ManufacturerSpecificData, ExtendedAdvertisementData.ToManufacturerData(SensorId, data.SensorType, extended)),
+                    new AdvertisementRecord(AdvertisementRecordType.CompleteLocalName, Encoding.UTF8.GetBytes(Name ?? data.Info.CustomerText))
                 };
                 var current = Peripheral.AdvertisementRecords;
                 if (Peripheral.Rssi != Rssi || current.Count != records.Length || records.Where((record, index) => !record.Data.SequenceEqual(current[index].Data)).Any())
@@ -260,20 +263,20 @@ namespace Phone
             }
         }
 
-        private AdvertisedEvents EventsSinceLastRead()
+        private AdvertisedEvents EventsSinceLastRead(ISensorData data)
         {
             Boolean New(LogBaseEvent item) => item.timeStamp > LastReadTime;
-            var climate = Data.LogfileEnvironmentalCondition?.Where(New).ToList();
+            var climate = data.LogfileEnvironmentalCondition?.Where(New).ToList();
             var events = AdvertisedEvents.None;
-            if (Data.LogfileShock?.Any(New) == true)
+            if (data.LogfileShock?.Any(New) == true)
                 events |= AdvertisedEvents.Shock;
-            if (Data.LogfileTemperature?.Any(New) == true || Data.Climate.HasTemperatureEvents(climate))
+            if (data.LogfileTemperature?.Any(New) == true || data.Climate.HasTemperatureEvents(climate))
                 events |= AdvertisedEvents.Temperature;
-            if (Data.Climate.HasHumidityEvents(climate))
+            if (data.Climate.HasHumidityEvents(climate))
                 events |= AdvertisedEvents.Humidity;
-            if (Data.LogfileTamper?.Any(New) == true)
+            if (data.LogfileTamper?.Any(New) == true)
                 events |= AdvertisedEvents.Tamper;
-            if (Data.LogfileBattery?.Any(New) == true)
+            if (data.LogfileBattery?.Any(New) == true)
                 events |= AdvertisedEvents.Battery;
             return events;
         }
@@ -325,7 +328,8 @@ namespace Phone
         /// <summary>The written configuration payload becomes the sensor's configuration.</summary>
         private Boolean Configure(Byte[] written)
         {
-            var configuration = new GlogReader(written, Data.SensorType).GetSensorData(Data.SensorType, true);
+            var type = Data.SensorType;
+            var configuration = new GlogReader(written, type).GetSensorData(type, true);
             if (configuration == null)
                 return false;
             Apply(configuration);
@@ -334,9 +338,10 @@ namespace Phone
 
         private void Apply(ISensorData data)
         {
+            var current = Data;
             data.Info.Raw.sensorID = SensorId;
-            data.Info.Raw.version = Data.Info.Raw.version;
-            data.Info.FirmwareRelease = Data.Info.FirmwareRelease;
+            data.Info.Raw.version = current.Info.Raw.version;
+            data.Info.FirmwareRelease = current.Info.FirmwareRelease;
             Sensors.WriteTag(_tag, data);
             Name = null;
             Advertise();
