@@ -222,18 +222,25 @@ namespace Phone
                 throw new ArgumentException($"nothing to touch called '{what}'");
         }
 
-        /// <summary>Waits until the main thread has had nothing due for a moment (timers may keep ticking).</summary>
+        /// <summary>Waits until the main thread has had nothing due for a moment (timers may keep ticking) and the page is not Busy.</summary>
         public void Settle()
         {
             var end = DateTime.UtcNow.AddSeconds(10);
             var quiet = 0;
             while (quiet < 4 && DateTime.UtcNow < end)
             {
-                var next = OnMain(() => Looper.MainLooper.NextDue);
-                quiet = next == null || next > TimeSpan.FromMilliseconds(200) ? quiet + 1 : 0;
+                var (next, busy) = OnMain(() => (Looper.MainLooper.NextDue, Busy()));
+                quiet = !busy && (next == null || next > TimeSpan.FromMilliseconds(200)) ? quiet + 1 : 0;
                 Thread.Sleep(50);
             }
         }
+
+        /// <summary>
+        /// True while the page shown is busy and draws a running activity indicator, which covers its controls while its
+        /// checks run on a worker thread.
+        /// </summary>
+        private static bool Busy() => Display.CurrentPage() is Page page && page.IsBusy &&
+                                      Display.Walk(page).Any(element => element is ActivityIndicator indicator && indicator.IsRunning);
 
         /// <summary>Waits until the screen shows the text, up to the timeout.</summary>
         public bool Wait(string text, TimeSpan timeout)
