@@ -79,5 +79,24 @@ namespace EldaDor.Tests
 
             Assert.Empty(accepted);
         }
+
+        [Fact]
+        public void MergeKeepsDetailsWithoutTimestampAndTakesNewerConfigurationWithoutLogInfo()
+        {
+            ISensorData Profile(DateTime time, string customerText) => SensorDataFactory.ProfileSettings(SensorType.BelmetecGlog2, time, 24, null, null,
+                Guid.Empty, customerText, "Profile 1", true, 400, 20, 2.5, 'A', EN60721Class.Classification2M5, true, -10, 45, true, 80, 5, true, 0.5, 4.1, false, "12", "3456");
+            var older = Profile(T0, "Older");
+            var newer = Profile(T0.AddDays(1), "Newer");
+            var timed = new LogShockEventDetails { timeStamp = T0.AddHours(2), value = 12.34, peakIndex = 5, x = new List<double> { 1 }, y = new List<double> { 2 }, z = new List<double> { 3 } };
+            var untimed = new LogShockEventDetails { value = 3.5, peakIndex = 1, x = new List<double> { 4 }, y = new List<double> { 5 }, z = new List<double> { 6 } };
+            var sensorData = new SensorData(SensorType.BelmetecGlog2, older.Info, older.Shock, older.Climate, older.Temperature,
+                older.Battery, older.Tamper, older.ExtendedData, null, new[] { timed, untimed });
+
+            sensorData.Merge(new SensorData(SensorType.BelmetecGlog2, newer.Info, newer.Shock, newer.Climate, newer.Temperature,
+                newer.Battery, newer.Tamper, newer.ExtendedData));
+
+            Assert.Equal(new[] { untimed, timed }, sensorData.ShockEventDetails);
+            Assert.Equal((1, "Newer"), (sensorData.ShockDetailsCount, sensorData.Info.CustomerText));
+        }
     }
 }

@@ -72,7 +72,8 @@ namespace DataModel.Glog
         for (int i = 0; i < EventDetailsCount; i++)
         {
           if (!TryRead(reader, out GlogEventDetail detail)) return Invalid(GlogValidation.InvalidMeasurementDataCrc);
-          details.Add(new LogShockEventDetails(detail));
+          // Empty entries (time 0) pad the details to their count.
+          if (detail.Time.HasValue) details.Add(new LogShockEventDetails(detail));
         }
 
         var itemSize = Marshal.SizeOf<GlogEventItem>();

@@ -74,8 +74,8 @@ namespace DataModel.Json
             profileName = configInfoExt.ProfileName;
             sensorID = configInfoExt.SensorId;
             time = configInfoExt.Timestamp;
-            release = configInfoExt.Raw.release;
-            version = configInfoExt.Raw.version;
+            release = configInfoExt.Raw?.release;
+            version = configInfoExt.Raw?.version;
             infoWriteMask = configInfoExt.WriteMask;
             rtcOffsetCalibration = !supportsRtcOffsetCalibration ? null : configInfoExt.RtcOffsetCalibration;
 

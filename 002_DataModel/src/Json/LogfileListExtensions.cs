@@ -11,9 +11,9 @@ namespace DataModel.Json
    {
       internal static IList<LogShockEventDetails> Ordered(this IEnumerable<LogShockEventDetails> j09DetailedShockEvents)
       {
-         // Details without a timestamp are dropped, not sorted to the front; on equal times the
-         // larger value comes first.
-         return j09DetailedShockEvents.Where(item => item.timeStamp.HasValue).OrderBy(item => item.timeStamp).ThenByDescending(item => item.value).ToList();
+         // Details without a timestamp sort to the front; on equal times the larger value comes
+         // first.
+         return j09DetailedShockEvents.OrderBy(item => item.timeStamp).ThenByDescending(item => item.value).ToList();
       }
 
       internal static IList<LogShockEvent> Ordered(this IEnumerable<LogShockEvent> j11LogfileShock)

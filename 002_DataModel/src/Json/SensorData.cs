@@ -197,7 +197,7 @@ namespace DataModel.Json
                 Battery = JsonFactory.GetBattery(existingSensorData.Battery.Raw);
                 Tamper = JsonFactory.GetTamper(existingSensorData.Tamper.Raw);
                 ExtendedData = JsonFactory.GetExtendedData(existingSensorData.ExtendedData.Raw);
-                LogFileInfo = JsonFactory.GetLogFileInfo(existingSensorData.LogFileInfo.Raw);
+                LogFileInfo = JsonFactory.GetLogFileInfo(existingSensorData.LogFileInfo?.Raw);
             }
 
             MergeShockEventDetails(existingSensorData.ShockEventDetails);
