@@ -360,33 +360,37 @@ namespace EldaDor
         {
             Task.Run(() =>
             {
-                var totalMemory = GC.GetTotalMemory(false);
-
-                var stringBuilder = new StringBuilder();
-                stringBuilder.Append($"MonitorClassMemoryUsage() - {totalMemory / 1024:N0} KB (in managed memory):\n");
-
-                // Counts are listed before the new reference is added, so they exclude it.
-                foreach(var classMonitor in _classMonitors) // output all current monitors
+                // Pages call this from several threads at once, so the monitor list is used under its lock.
+                lock (_classMonitors)
                 {
-                    stringBuilder.Append($" > {classMonitor.ClassType}={classMonitor.AliveCount}/{classMonitor.CreateCount}\n");
+                    var totalMemory = GC.GetTotalMemory(false);
+
+                    var stringBuilder = new StringBuilder();
+                    stringBuilder.Append($"MonitorClassMemoryUsage() - {totalMemory / 1024:N0} KB (in managed memory):\n");
+
+                    // Counts are listed before the new reference is added, so they exclude it.
+                    foreach(var classMonitor in _classMonitors) // output all current monitors
+                    {
+                        stringBuilder.Append($" > {classMonitor.ClassType}={classMonitor.AliveCount}/{classMonitor.CreateCount}\n");
+                    }
+
+                    // Target is read on the pool thread, so the object must still be reachable when
+                    // the task runs.
+                    var classType = weakReference.Target.GetType();
+                    stringBuilder.Append($" + {classType}"); // output additional class
+
+                    this.LogInfo(stringBuilder.ToString());
+
+                    // There is one monitor per exact runtime type, so a subclass gets its own entry.
+                    var monitor = _classMonitors.FirstOrDefault(item => item.ClassType == classType);
+                    if(monitor == null)
+                    {
+                        monitor = new ClassMonitor(classType);
+                        _classMonitors.Add(monitor);
+                    }
+
+                    monitor.Add(weakReference);
                 }
-
-                // Target is read on the pool thread, so the object must still be reachable when
-                // the task runs.
-                var classType = weakReference.Target.GetType();
-                stringBuilder.Append($" + {classType}"); // output additional class
-
-                this.LogInfo(stringBuilder.ToString());
-
-                // There is one monitor per exact runtime type, so a subclass gets its own entry.
-                var monitor = _classMonitors.FirstOrDefault(item => item.ClassType == classType);
-                if(monitor == null)
-                {
-                    monitor = new ClassMonitor(classType);
-                    _classMonitors.Add(monitor);
-                }
-
-                monitor.Add(weakReference);
             });
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Language;
 
@@ -18,7 +19,7 @@ public class ChartItem
     public ChartItem(DateTime timestamp, double yValue)
     {
         Timestamp = timestamp.ToLocalTime();
-        x = Timestamp.ToString("dd.MM.yyyy HH:mm:ss");
+        x = Timestamp.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         y = yValue;
     }
 
@@ -180,7 +181,7 @@ public class ChartDataModel
 
     /// <summary>
     /// Does nothing if the timestamp is already strictly inside the window. Otherwise it pages a
-    /// whole step at a time until the timestamp is in view.
+    /// whole step at a time until the timestamp is in view or the window reaches the data bounds.
     /// </summary>
     public void ChartGotoTimestamp(DateTime timestamp)
     {
@@ -189,7 +190,7 @@ public class ChartDataModel
 
         if (timestamp < ChartStartTimestamp)
         {
-            while (timestamp < ChartStartTimestamp)
+            while (timestamp < ChartStartTimestamp && ChartTimespanPrevExecutable)
             {
                 ChartTimespanPrevExecute();
             }
@@ -199,7 +200,7 @@ public class ChartDataModel
 
         if (timestamp >= ChartEndTimestamp)
         {
-            while (timestamp >= ChartEndTimestamp)
+            while (timestamp >= ChartEndTimestamp && ChartTimespanNextExecutable)
             {
                 ChartTimespanNextExecute();
             }

@@ -91,8 +91,9 @@ namespace EldaDor.Pages
             {
                 Launcher.OpenAsync(new Uri(eventArgs.Url));
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                this.LogError(exception);
             }
 
             // Cancelled even when launching fails, so the link never opens inside the page.

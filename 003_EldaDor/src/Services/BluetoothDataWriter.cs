@@ -4,6 +4,7 @@ using DataModel.Ble;
 using DataModel.Json;
 using EldaDor.Interfaces;
 using EldaDor.Models;
+using Logging;
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace EldaDor.Services
@@ -44,18 +45,30 @@ namespace EldaDor.Services
             }
 
             //Write sensor data
-            this._sensorData.SetCurrentTimeIfNecessary();
-            var result = await this.BluetoothGattRxTx.WriteConfigurationPayloadAsync(this._sensorData);
-            // Usage is recorded only when the write succeeded, so failed attempts leave no
-            // database entry.
-            if (result)
+            GattRxTxWriteResult writeResult;
+            try
             {
-                //Add usage data to the database
-                var dataService = App.GetService<IDataService>();
-                dataService.InsertUsage(this._sensorType, this._sensorData);
+                this._sensorData.SetCurrentTimeIfNecessary();
+                var result = await this.BluetoothGattRxTx.WriteConfigurationPayloadAsync(this._sensorData);
+                // Usage is recorded only when the write succeeded, so failed attempts leave no
+                // database entry.
+                if (result)
+                {
+                    //Add usage data to the database
+                    var dataService = App.GetService<IDataService>();
+                    dataService.InsertUsage(this._sensorType, this._sensorData);
+                }
+
+                writeResult = result ? GattRxTxWriteResult.Success : GattRxTxWriteResult.WriteProfile;
+            }
+            catch (Exception exception)
+            {
+                // A dropped connection or a database error still ends the job, with UnknownError.
+                this.LogError(exception);
+                writeResult = GattRxTxWriteResult.UnknownError;
             }
 
-            this.FinishWriteJob(result ? GattRxTxWriteResult.Success : GattRxTxWriteResult.WriteProfile);
+            this.FinishWriteJob(writeResult);
         }
 
     }

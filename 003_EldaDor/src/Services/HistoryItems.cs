@@ -49,6 +49,12 @@ namespace EldaDor.Services
             // and GuidD lookups log "not found".
             _database.QueryListAsync().ContinueWith(task =>
             {
+                if (task.IsFaulted)
+                {
+                    this.LogError(task.Exception);
+                    return;
+                }
+
                 // Records whose GuidD is the all-zero GUID are never loaded into the list.
                 foreach (var historyRecord in task.Result.Where(historyRecord => !historyRecord.GuidD.Equals("00000000-0000-0000-0000-000000000000")))
                 {
@@ -61,10 +67,11 @@ namespace EldaDor.Services
 
                     this.LogInfo("HistoryItems(): Add " + historyRecord.Shipment + " (ID=" + historyRecord.SensorId + ",GUID=" + historyRecord.GuidD + ")");
 
-                    HistoryRecordVms.Add(new HistoryRecordViewModel(historyRecord));
+                    var historyRecordVm = new HistoryRecordViewModel(historyRecord);
+                    Device.BeginInvokeOnMainThread(() => { lock (_lock) { HistoryRecordVms.Add(historyRecordVm); } });
                 }
 
-                SortHistoryRecords();
+                Device.BeginInvokeOnMainThread(() => { lock (_lock) { SortHistoryRecords(); } });
             });
         }
 
@@ -103,24 +110,27 @@ namespace EldaDor.Services
                     // stored.
                     _datafile.WriteNdefFile(historyRecord.GuidD, ndefPayload);
 
-                    _database.InsertOrReplaceAsync(historyRecord);
+                    _database.InsertOrReplaceAsync(historyRecord).Wait();
 
                     var historyRecordVm = new HistoryRecordViewModel(historyRecord);
-                    // An entry equal to the new view model is replaced rather than added a second
-                    // time. It is looked up here, before the main-thread work runs.
-                    var foundRecordVm = HistoryRecordVms.FirstOrDefault(record => record.Equals(historyRecordVm));
 
                     Device.BeginInvokeOnMainThread(
                         () =>
                         {
                             // sequentially call ObservableCollection methods to avoid "...multi-threaded operations..." exception
-                            if (foundRecordVm != null)
+                            lock (_lock)
                             {
-                                HistoryRecordVms.Remove(foundRecordVm);
+                                // An entry equal to the new view model is replaced rather than added a
+                                // second time. It is looked up here, after any earlier queued add has run.
+                                var foundRecordVm = HistoryRecordVms.FirstOrDefault(record => record.Equals(historyRecordVm));
+                                if (foundRecordVm != null)
+                                {
+                                    HistoryRecordVms.Remove(foundRecordVm);
+                                }
+                                HistoryRecordVms.Add(historyRecordVm);
+                                // Sorting after every add keeps the list newest first.
+                                SortHistoryRecords();
                             }
-                            HistoryRecordVms.Add(historyRecordVm);
-                            // Sorting after every add keeps the list newest first.
-                            SortHistoryRecords();
                         }
                     );
 
@@ -141,12 +151,20 @@ namespace EldaDor.Services
 
         public void Delete(HistoryRecordViewModel historyRecordVm)
         {
-            lock (_lock)
+            try
             {
-                _database.DeleteAsync(historyRecordVm.BaseRecord);
-                // Removes every file stored under this GuidD along with the database row.
-                _datafile.DeleteAllFiles(historyRecordVm.GuidD);
-                Device.BeginInvokeOnMainThread(() => HistoryRecordVms.Remove(historyRecordVm));
+                lock (_lock)
+                {
+                    // A row that cannot be deleted keeps its files and its list entry.
+                    _database.DeleteAsync(historyRecordVm.BaseRecord).Wait();
+                    // Removes every file stored under this GuidD along with the database row.
+                    _datafile.DeleteAllFiles(historyRecordVm.GuidD);
+                    Device.BeginInvokeOnMainThread(() => { lock (_lock) { HistoryRecordVms.Remove(historyRecordVm); } });
+                }
+            }
+            catch (Exception e)
+            {
+                this.LogError(e);
             }
         }
 

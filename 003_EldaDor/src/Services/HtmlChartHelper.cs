@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using EldaDor.Models;
 
@@ -133,7 +134,7 @@ namespace EldaDor.Services
             {
                 // This format must stay in step with the parser string in GetXAxisTime, or the
                 // labels will not parse.
-                labels.Add(time.ToString("dd.MM.yyyy HH:mm:ss"));
+                labels.Add(time.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture));
             }
 
             return labels.ToArray();

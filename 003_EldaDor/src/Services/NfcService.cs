@@ -53,11 +53,13 @@ namespace EldaDor.Services
             }
 
             this.LogInfo("OnTagDiscovered()");
-            // Invalid tags stop the scan with an alert but never invoke ResultCallback.
+            // Invalid tags stop the scan with an alert and, as every rejection, give ResultCallback
+            // false.
             if (!ContainsExpectedRecord(tagInfo))
             {
                 var errorMessage = Strings.NoValidSensor;
                 this.LogInfo("OnTagDiscovered(): " + errorMessage);
+                ResultCallback?.Invoke(false);
                 StopNfcScanWithAlert(errorMessage);
                 return;
             }

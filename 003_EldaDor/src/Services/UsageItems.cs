@@ -34,10 +34,13 @@ namespace EldaDor.Services
             
             _database.QueryListAsync().ContinueWith(task =>
             {
-                foreach (var record in task.Result)
+                lock (_lock)
                 {
-                    this.LogInfo("UsageItems(): Add GUID=" + record.GuidD + ")");
-                    UsageModels.Add(new UsageModel(record));
+                    foreach (var record in task.Result)
+                    {
+                        this.LogInfo("UsageItems(): Add GUID=" + record.GuidD + ")");
+                        UsageModels.Add(new UsageModel(record));
+                    }
                 }
             });
         }
@@ -57,15 +60,19 @@ namespace EldaDor.Services
                     {
                         IsSearchingGeolocation = true
                     };
-                    var foundUsageModel = UsageModels.FirstOrDefault(record => record.Equals(usageModel));
                     // Update of UI
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (foundUsageModel != null)
+                        lock (_lock)
                         {
-                            UsageModels.Remove(foundUsageModel);
+                            // Looked up when it runs, so an earlier queued add of the same record is replaced.
+                            var foundUsageModel = UsageModels.FirstOrDefault(record => record.Equals(usageModel));
+                            if (foundUsageModel != null)
+                            {
+                                UsageModels.Remove(foundUsageModel);
+                            }
+                            UsageModels.Add(usageModel);
                         }
-                        UsageModels.Add(usageModel);
                     });
 
                     // An upload is started after every insert, even though the record has no
@@ -173,6 +180,7 @@ namespace EldaDor.Services
                         if (usageModel.IsUploaded)
                         {
                             _database.DeleteAsync(usageModel.BaseRecord);
+                            UsageModels.Remove(usageModel);
                             continue;
                         }
                         

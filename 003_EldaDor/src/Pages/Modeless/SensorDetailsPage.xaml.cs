@@ -144,8 +144,10 @@ namespace EldaDor.Pages.Modeless
             _historyItems.DataChanged -= OnDataChanged;
             App.GetService<AppShellViewModel>().FlyoutBehavior = FlyoutBehavior.Flyout;
             base.OnDisappearing();
-            // Tabs are rebuilt on every OnAppearing, so they are dropped here to free the pages.
+            // Tabs and toolbar items are rebuilt on every OnAppearing, so they are dropped here to
+            // free the pages and to keep the buttons from piling up.
             Children.Clear();
+            ToolbarItems.Clear();
         }
 
         protected override async void OnAppearing()
@@ -231,15 +233,17 @@ namespace EldaDor.Pages.Modeless
                     try
                     {
                         // If BuildDetailsPage failed, page is null. page.GetType then throws
-                        // before Children.Clear, the empty catch swallows it, and the loading view
-                        // stays as the only tab.
+                        // before Children.Clear, the catch logs it, and the loading view stays as
+                        // the only tab.
                         Page page = task.Result;
                         this.LogInfo($"AddDetailsPagesAsync() -> Children.Add({page.GetType().Name})");
                         Children.Clear();
                         Children.Add(page);
                     }
-                    catch (Exception)
-                    { }
+                    catch (Exception exception)
+                    {
+                        this.LogError(exception);
+                    }
                 });
             });
             this.LogInfo("AddDetailsPagesAsync() <<<");
@@ -268,8 +272,10 @@ namespace EldaDor.Pages.Modeless
                             Children.Add(page);
                         }
                     }
-                    catch (Exception)
-                    { }
+                    catch (Exception exception)
+                    {
+                        this.LogError(exception);
+                    }
                 });
             });
             this.LogInfo("AddEventPagesAsync() <<<");

@@ -76,7 +76,8 @@ namespace EldaDor.ViewModels.Pages
             {
                 try
                 {
-                    LogItemsRefreshExecute();
+                    // The bound collection is only changed on the main thread, one refresh after the other.
+                    Device.InvokeOnMainThreadAsync(LogItemsRefreshExecute).Wait();
                 }
                 catch (Exception exception)
                 {
@@ -175,8 +176,8 @@ namespace EldaDor.ViewModels.Pages
         }
 
         /// <summary>
-        /// This runs on a worker thread from OnPageAppearing, yet it changes the bound collection
-        /// directly.
+        /// This runs on the main thread, also from OnPageAppearing, as it changes the bound
+        /// collection directly.
         /// </summary>
         private void LogItemsRefreshExecute()
         {

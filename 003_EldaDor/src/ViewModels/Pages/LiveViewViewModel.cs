@@ -130,8 +130,8 @@ namespace EldaDor.ViewModels.Pages
         }
 
         /// <summary>
-        /// The IsSearching check keeps a second scanner from starting while one is running, but the
-        /// flag is only set after the permission await, so two quick calls can both get past it.
+        /// The IsSearching check keeps a second scanner from starting while one is running; the
+        /// flag is set before the permission await, so a second quick call stops at it.
         /// </summary>
         private async void StartScan()
         {
@@ -139,11 +139,13 @@ namespace EldaDor.ViewModels.Pages
                 return;
 
             this.LogInfo("StartScan()");
+            IsSearching = true;
 
             if (!await BluetoothEnumeration.CheckPermissionsAsync())
+            {
+                IsSearching = false;
                 return;
-
-            IsSearching = true;
+            }
 
             var bluetoothEnumerationService = new BluetoothEnumeration(AppGlobals.BleSensorTypes);
             // The weak reference lets the app watch whether the enumeration object is collected
@@ -210,8 +212,10 @@ namespace EldaDor.ViewModels.Pages
         private void StopScanning()
         {
             this.LogInfo("StopScanning()");
-            // Only asks the scanner to stop; the handlers are removed when ScanEnded arrives.
+            // Asks the scanner to stop and removes its handlers now, so its late ScanEnded cannot
+            // reach the next scan.
             _bluetoothEnumerationService?.BluetoothLeScannerStop();
+            CleanupBluetoothEnumerationService();
             // Cleared right away so the search buttons switch back without waiting for ScanEnded.
             IsSearching = false;
         }
@@ -230,9 +234,9 @@ namespace EldaDor.ViewModels.Pages
                         // last update.
                         var olderThan = now - TimeSpan.FromMilliseconds(15000);
 
-                        // The collection is enumerated off the UI thread while OnDeviceFound may
-                        // add rows, which can throw if the list changes during the loop.
-                        foreach (var bleDeviceVm in BleDeviceVms)
+                        // A copy is enumerated off the UI thread, so rows that OnDeviceFound adds
+                        // meanwhile cannot break the loop.
+                        foreach (var bleDeviceVm in BleDeviceVms.ToList())
                         {
                             if (bleDeviceVm.LastUpdated < olderThan)
                             {

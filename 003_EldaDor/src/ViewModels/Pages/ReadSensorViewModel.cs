@@ -131,13 +131,17 @@ namespace EldaDor.ViewModels.Pages
                 return;
 
             this.LogInfo("StartBleScan()");
-            if (!await BluetoothEnumeration.CheckPermissionsAsync())
-                return;
-
+            // Set before the permission await, so a second quick tap stops at the check above.
             IsBleScanActive = true;
             // IsBleScanActive has no change notification of its own, so bindings hear about it
             // only through IsBleScanEnabled.
             OnPropertyChanged(nameof(IsBleScanEnabled));
+            if (!await BluetoothEnumeration.CheckPermissionsAsync())
+            {
+                IsBleScanActive = false;
+                OnPropertyChanged(nameof(IsBleScanEnabled));
+                return;
+            }
 
             var scanBlePopupPage = new EldaDor.Pages.Popup.ScanBlePopupPage();
             MonitorClassMemoryUsage(new WeakReference(scanBlePopupPage, true));

@@ -38,6 +38,7 @@ namespace EldaDor.ViewModels.Pages
         private bool _withCloudConnection = false;
         private bool _isUploaded = false;
         private string _guidD = string.Empty;
+        private readonly object _guidDLock = new object();
 
         private bool _showGeoLocationStatus = true;
         private string _geoLocationText = null;
@@ -87,11 +88,10 @@ namespace EldaDor.ViewModels.Pages
 
         public void DataChanged(string guidD, string geoLocationText, bool? isUploaded)
         {
-            // Locks on the current _guidD string instance; GetSensorData swaps that field under
-            // the same lock, so the lock object changes with each new sensor. Updates for any
-            // other GUID are dropped, which keeps a late callback from an earlier sensor from
-            // overwriting this screen.
-            lock (_guidD)
+            // GetSensorData swaps _guidD under the same lock. Updates for any other GUID are
+            // dropped, which keeps a late callback from an earlier sensor from overwriting this
+            // screen.
+            lock (_guidDLock)
             {
                 if (!_guidD.Equals(guidD))
                 {
@@ -228,10 +228,11 @@ namespace EldaDor.ViewModels.Pages
                                         string geoLocationText)
         {
             IsBusy = true;
+            HasValidData = false;
 
             // The GUID, upload state and location are set together under the lock so DataChanged
             // never sees the new GUID paired with the previous sensor's status.
-            lock (_guidD)
+            lock (_guidDLock)
             {
                 _guidD = guidD;
                 WithCloudConnection = withCloudConnection;
@@ -239,17 +240,17 @@ namespace EldaDor.ViewModels.Pages
                 GeoLocationText = geoLocationText;
             }
 
-            // The record is loaded and the item lists are built off the calling thread; properties
-            // are raised from this worker thread as well. IsBusy is cleared in finally so the busy
+            // The record is loaded off the main thread; the item lists are built and the bound
+            // properties raised on the main thread. IsBusy is cleared in finally so the busy
             // indicator ends even when loading throws.
-            await Task.Run(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 await Task.Delay(250);
                 try
                 {
-                    var record = _dataService.GetRecordGlogSensorModel(sensorType, guidD);
-                    // When no record exists for the GUID, HasValidData stays as it was and the
-                    // lists are not replaced.
+                    var record = await Task.Run(() => _dataService.GetRecordGlogSensorModel(sensorType, guidD));
+                    // When no record exists for the GUID, HasValidData stays false and the lists
+                    // are not replaced.
                     if (record != null)
                     {
                         SensorDetails = new SensorDetailsModel(record,
@@ -574,7 +575,12 @@ namespace EldaDor.ViewModels.Pages
         private ConfirmationPopupPage _confirmationPopupPage = null;
         private async void FactoryResetExecute()
         {
-            // Only one confirmation dialog is tracked; a new tap replaces the stored reference.
+            // Only one confirmation dialog is tracked; a tap while it is open does nothing.
+            if (_confirmationPopupPage != null)
+            {
+                return;
+            }
+
             _confirmationPopupPage = new ConfirmationPopupPage();            
             MonitorClassMemoryUsage(new WeakReference(_confirmationPopupPage, true));
 

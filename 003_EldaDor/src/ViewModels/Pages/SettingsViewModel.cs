@@ -267,8 +267,8 @@ namespace EldaDor.ViewModels.Pages
             {
 
                 // task.Result is read inside the continuation, so the task has already completed;
-                // a faulted permission check would throw here instead of returning false.
-                if (task.Result)
+                // a faulted permission check counts as not granted.
+                if (task.Status == TaskStatus.RanToCompletion && task.Result)
                 {
                     IsOpenAppSettingsVisible = false;
                     LocationPermissionStatusMessage = Lang.LocationPermissionStatusGranted;
