@@ -129,6 +129,12 @@ namespace EldaDor.ViewModels.Pages
             switch (Device.RuntimePlatform)
             {
                 case Device.Android:
+                    // A second call, after the popup was cancelled, finds nothing left to close.
+                    if (_stopSensorPopupPage == null)
+                    {
+                        break;
+                    }
+
                     IsStopSensorActive = false;
 
                     _stopSensorPopupPage.ScanCancel -= StopSensorScanCancel;
