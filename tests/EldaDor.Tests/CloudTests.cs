@@ -104,6 +104,8 @@ namespace EldaDor.Tests
             Assert.True(phone.Wait("Uploaded to the cloud", TimeSpan.FromSeconds(20)), phone.Screen());
 
             Assert.Contains("Reset the sensor to delivery condition?", phone.Execute("tap Factory reset"));
+            Assert.DoesNotContain("Reset the sensor to delivery condition?", phone.Execute("back"));
+            Assert.Contains("Reset the sensor to delivery condition?", phone.Execute("tap Factory reset"));
             phone.Execute("tap Reset");
             Assert.True(phone.Wait("The sensor was reset to delivery condition.", TimeSpan.FromSeconds(20)), phone.Screen());
             phone.Execute("answer OK");

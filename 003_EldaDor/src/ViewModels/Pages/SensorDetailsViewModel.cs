@@ -575,10 +575,16 @@ namespace EldaDor.ViewModels.Pages
         private ConfirmationPopupPage _confirmationPopupPage = null;
         private async void FactoryResetExecute()
         {
-            // Only one confirmation dialog is tracked; a tap while it is open does nothing.
+            // Only one confirmation dialog is tracked; a tap while it is shown does nothing. Back
+            // closes it without DialogClose, so its handler is detached before a new one opens.
             if (_confirmationPopupPage != null)
             {
-                return;
+                if (PopupNavigation.Instance.PopupStack.Contains(_confirmationPopupPage))
+                {
+                    return;
+                }
+
+                _confirmationPopupPage.DialogClose -= OnConfirmationDialogClose;
             }
 
             _confirmationPopupPage = new ConfirmationPopupPage();            
