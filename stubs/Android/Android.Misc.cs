@@ -5,7 +5,7 @@ using System.IO;
 namespace Android.Bluetooth
 {
     /// <summary>
-    /// 004 imports the namespace; the radio itself is Plugin.BLE's.
+    /// EldaDor.Android imports the namespace; the radio itself is Plugin.BLE's.
     /// </summary>
     public sealed class BluetoothAdapter : Java.Lang.Object
     {

@@ -1,4 +1,4 @@
-// Stands in for Android.Widget of Mono.Android: the widgets 004's renderers touch, and Toast.
+// Stands in for Android.Widget of Mono.Android: the widgets EldaDor.Android's renderers touch, and Toast.
 using System;
 using Android.Content;
 using Android.Graphics;

@@ -1,4 +1,4 @@
-// Stands in for the Java.Lang and Java.Util bindings of Mono.Android (the members 004 calls).
+// Stands in for the Java.Lang and Java.Util bindings of Mono.Android (the members EldaDor.Android calls).
 using System;
 using System.Globalization;
 

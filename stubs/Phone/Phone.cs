@@ -1,4 +1,4 @@
-// Stand-in for the phone and its Android host: launches 004's launcher activity, pumps the one main thread,
+// Stand-in for the phone and its Android host: launches EldaDor.Android's launcher activity, pumps the one main thread,
 // and turns text commands into touches, radio events and lifecycle calls.
 using System;
 using System.Collections.Generic;
