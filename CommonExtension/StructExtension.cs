@@ -7,7 +7,7 @@ namespace CommonExtension
         public static T ReadStruct<T>(this byte[] byteArray) where T : struct
         {
             // Pinning keeps the array fixed while its address is read.
-            GCHandle Handle = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
+            GCHandle handle = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
             try
             {
                 // Too-short input, and any marshalling failure below, return default(T) rather
@@ -15,8 +15,7 @@ namespace CommonExtension
                 if (byteArray.Length < Marshal.SizeOf<T>())
                     return new T();
 
-                T item = Marshal.PtrToStructure<T>(Handle.AddrOfPinnedObject());
-                return item;
+                return Marshal.PtrToStructure<T>(handle.AddrOfPinnedObject());
             }
             catch
             {
@@ -24,23 +23,23 @@ namespace CommonExtension
             }
             finally
             {
-                Handle.Free();
+                handle.Free();
             }
         }
 
         public static byte[] WriteStruct<T>(this T data)
         {
             byte[] buffer = new byte[Marshal.SizeOf(data)];
-            GCHandle Handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             try
             {
                 // fDeleteOld is false because the buffer is freshly zeroed and holds nothing to
                 // release.
-                Marshal.StructureToPtr(data, Handle.AddrOfPinnedObject(), false);
+                Marshal.StructureToPtr(data, handle.AddrOfPinnedObject(), false);
             }
             finally
             {
-                Handle.Free();
+                handle.Free();
             }
 
             return buffer;
