@@ -161,12 +161,12 @@ namespace EldaDor.Pages
             {
                 try
                 {
-                    var accPage = new SensorDetailsSummaryPage
+                    var summaryPage = new SensorDetailsSummaryPage
                     {
                         IconImageSource = Device.RuntimePlatform == Device.iOS ? ImageSource.FromFile("TabIconSummary.png") : null
                     };
 
-                    completionSource.SetResult(accPage);
+                    completionSource.SetResult(summaryPage);
                 }
                 catch (Exception exception)
                 {

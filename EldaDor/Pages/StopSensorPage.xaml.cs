@@ -43,10 +43,10 @@ namespace EldaDor.Pages
                 this.LogError(ex);
             }
 
-            var service = App.GetService<INfcService>();
+            var nfcService = App.GetService<INfcService>();
             // The same instance serves as binding context and as the field the back button and
             // lifecycle handlers use, so both always see one state.
-            BindingContext = _stopSensorVm = new StopSensorViewModel(service);
+            BindingContext = _stopSensorVm = new StopSensorViewModel(nfcService);
         }
 
         #endregion

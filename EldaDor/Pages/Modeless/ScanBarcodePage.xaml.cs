@@ -41,12 +41,12 @@ namespace EldaDor.Pages.Modeless
             }
         }
 
-        void SetNextButtonVisibility(bool isVisible, bool showAlert)
+        void SetNextButtonVisibility(bool isVisible, bool isValidId)
         {
             // Next is shown only for a valid ID; a non-empty but invalid entry shows the gray
             // alert image instead; empty text hides both.
-            ButtonNextStep.IsVisible = isVisible && showAlert;
-            ButtonDisabled.IsVisible = isVisible && !showAlert;
+            ButtonNextStep.IsVisible = isVisible && isValidId;
+            ButtonDisabled.IsVisible = isVisible && !isValidId;
         }
 
         void SetFlashlightButtonsVisibility(bool isTorchOn)
