@@ -244,8 +244,7 @@ namespace EldaDor
         {
             this.LogInfo($"UpdateMenuLiveViewIsVisible()");
 
-            var bluetoothLE = CrossBluetoothLE.Current;
-            App.GetService<AppShellViewModel>().MenuLiveViewIsVisible = bluetoothLE.IsAvailable;
+            App.GetService<AppShellViewModel>().MenuLiveViewIsVisible = CrossBluetoothLE.Current.IsAvailable;
         }
 
         /// <summary>

@@ -98,8 +98,7 @@ namespace EldaDor.Pages
                 await BuildSummaryPage().ContinueWith(task => Device.BeginInvokeOnMainThread(() =>
                 {
                     Children.Clear();
-                    var page = task.Result;
-                    Children.Add(page);
+                    Children.Add(task.Result);
                 }));
 
                 // Not awaited; event tabs are appended after the summary only when the data is

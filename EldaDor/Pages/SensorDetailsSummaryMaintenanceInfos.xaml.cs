@@ -59,8 +59,7 @@ namespace EldaDor.Pages
 				row++;
 			}
 
-			BoxView boxView = new BoxView() { Style = spacerBoxViewStyle };
-			MaintenanceInfoGrid.Children.Add(boxView, 0, 2, row, row + 1);
+			MaintenanceInfoGrid.Children.Add(new BoxView() { Style = spacerBoxViewStyle }, 0, 2, row, row + 1);
 		}
 	}
 }

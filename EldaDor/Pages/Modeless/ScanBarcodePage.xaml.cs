@@ -145,8 +145,7 @@ namespace EldaDor.Pages.Modeless
 
         void ButtonNextStepClicked(object sender, EventArgs eventArgs)
         {
-            var barcodeText = SensorIdEntry.Text;
-            InvokeBarcodeResultEvent(barcodeText);
+            InvokeBarcodeResultEvent(SensorIdEntry.Text);
         }
     }
 }
