@@ -31,7 +31,7 @@ namespace EldaDor.Droid.Implementations
 
         public Task<bool> OpenAppDetailsSettings()
         {
-            bool canStart;
+            bool started;
 
             try
             {
@@ -41,14 +41,14 @@ namespace EldaDor.Droid.Implementations
                 intent.AddFlags(ActivityFlags.NewTask);
                 intent.SetData(Android.Net.Uri.FromParts("package", global::Android.App.Application.Context.PackageName, null));
                 global::Android.App.Application.Context.StartActivity(intent);
-                canStart = true;
+                started = true;
             }
             catch (ActivityNotFoundException)
             {
-                canStart = false;
+                started = false;
             }
 
-            return Task.FromResult(canStart);
+            return Task.FromResult(started);
         }
 
         public bool CanOpenBluetoothSettings()
@@ -109,20 +109,20 @@ namespace EldaDor.Droid.Implementations
         /// </summary>
         private static Task<bool> StartActivity(string settingsAction)
         {
-            bool canStart;
+            bool started;
 
             try
             {
                 Intent intent = new Intent(settingsAction);
                 CrossCurrentActivity.Current.Activity.StartActivity(intent);
-                canStart = true;
+                started = true;
             }
             catch (ActivityNotFoundException)
             {
-                canStart = false;
+                started = false;
             }
 
-            return Task.FromResult(canStart);
+            return Task.FromResult(started);
         }
     }
 }

@@ -23,8 +23,8 @@ namespace EldaDor.Droid.Implementations
                 if (inputManager == null) return;
                 // With no focused view the token is null and hiding the keyboard has no effect,
                 // but focus is still cleared.
-                var windows = activity.CurrentFocus?.WindowToken;
-                inputManager.HideSoftInputFromWindow(windows, HideSoftInputFlags.None);
+                var windowToken = activity.CurrentFocus?.WindowToken;
+                inputManager.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
                 activity.Window?.DecorView.ClearFocus();
             }
             catch (Exception) { }

@@ -68,12 +68,12 @@ namespace EldaDor.Droid.Renderers
                     if (!(bottomNavigationItemView.GetChildAt(1) is BaselineLayout baselineLayout)) continue;
                     // The two children of BaselineLayout are the two label TextViews, and each
                     // gets its own size, 8 or 9.
-                    var tab1 = (TextView)baselineLayout.GetChildAt(0);
-                    if (tab1 != null)
-                        tab1.TextSize = 8;
-                    var tab2 = (TextView)baselineLayout.GetChildAt(1);
-                    if (tab2 != null)
-                        tab2.TextSize = 9;
+                    var smallLabel = (TextView)baselineLayout.GetChildAt(0);
+                    if (smallLabel != null)
+                        smallLabel.TextSize = 8;
+                    var largeLabel = (TextView)baselineLayout.GetChildAt(1);
+                    if (largeLabel != null)
+                        largeLabel.TextSize = 9;
                 }
             }
             catch (Exception) { }
