@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Threading;
 using EldaDor.Droid.Implementations;
 using EldaDor.PlatformInterfaces;
-using LangCultureInfo = System.Globalization.CultureInfo;
 
 [assembly: Xamarin.Forms.Dependency(typeof(Localize))]
 namespace EldaDor.Droid.Implementations
@@ -20,7 +19,7 @@ namespace EldaDor.Droid.Implementations
             Thread.CurrentThread.CurrentUICulture = cultureInfo;
         }
 
-        public LangCultureInfo GetCurrentCultureInfo()
+        public CultureInfo GetCurrentCultureInfo()
         {
             // Java locales use underscores, so they are turned into .NET-style hyphenated tags,
             // e.g. "de_CH" becomes "de-CH".
@@ -31,18 +30,18 @@ namespace EldaDor.Droid.Implementations
             {
                 // Tries three steps in order: the full mapped tag, then the fallback language
                 // code, then "en" as the last resort.
-                return new LangCultureInfo(netLanguage);
+                return new CultureInfo(netLanguage);
             }
             catch (CultureNotFoundException)
             {
                 try
                 {
                     var fallbackCode = ToDotnetFallbackLanguage(new PlatformCulture(netLanguage));
-                    return new LangCultureInfo(fallbackCode);
+                    return new CultureInfo(fallbackCode);
                 }
                 catch (CultureNotFoundException)
                 {
-                    return new LangCultureInfo("en");
+                    return new CultureInfo("en");
                 }
             }
         }
