@@ -85,7 +85,7 @@ namespace EldaDor.Droid
             // The plugin sees the tag before the app is told that a read happened.
             CrossNfc.OnNewIntent(intent);
 
-            (_app as IAppLifetime)?.OnNfcRead();
+            _app?.OnNfcRead();
         }
 
         // Android 6.0+

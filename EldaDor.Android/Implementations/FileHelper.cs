@@ -15,14 +15,12 @@ namespace EldaDor.Droid.Implementations
         public string GetDatabasePath(string filename)
         {
             string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            var file = Path.Combine(path, filename);
-            return file;
+            return Path.Combine(path, filename);
         }
 
         public string GetDataFolderPath()
         {
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            return path;
+            return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         }
 
         public bool FileExists(string path)
