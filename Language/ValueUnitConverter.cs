@@ -142,9 +142,9 @@ namespace Language {
 
             // Values of 24 or more become whole days by integer division, so the remainder is
             // dropped: 50 gives 2 days.
-            int x = value >= 24 ? value / 24 : value;
+            int durationInUnit = value >= 24 ? value / 24 : value;
             
-            return withoutUnit ? x : (object)string.Format("{0} {1}",x, ActivityDurationUnit(value));
+            return withoutUnit ? durationInUnit : (object)string.Format("{0} {1}",durationInUnit, ActivityDurationUnit(value));
         }
         #endregion
     }
