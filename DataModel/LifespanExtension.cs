@@ -12,38 +12,38 @@ namespace DataModel
     public static Lifespan ToLifespan(this int datarate)
     {
       // Sign is ignored, so -200 and 200 both give ShortMidTerm.
-      int aDatarate = Math.Abs(datarate);
-      Lifespan lifespanFromShockDescription;
+      int absoluteDatarate = Math.Abs(datarate);
+      Lifespan lifespan;
       // Bounds are upper-inclusive: 400 is ShortTerm, 401 is VeryShortTerm. Zero and anything
       // above 1600 throw; so does int.MinValue, because Math.Abs overflows on it.
-      switch (aDatarate)
+      switch (absoluteDatarate)
       {
         case int n when (n > 400 && n <= 1600):
-          lifespanFromShockDescription = Lifespan.VeryShortTerm;
+          lifespan = Lifespan.VeryShortTerm;
           break;
         case int n when (n > 200 && n <= 400):
-          lifespanFromShockDescription = Lifespan.ShortTerm;
+          lifespan = Lifespan.ShortTerm;
           break;
         case int n when (n > 100 && n <= 200):
-          lifespanFromShockDescription = Lifespan.ShortMidTerm;
+          lifespan = Lifespan.ShortMidTerm;
           break;
         case int n when (n > 50 && n <= 100):
-          lifespanFromShockDescription = Lifespan.MidTerm;
+          lifespan = Lifespan.MidTerm;
           break;
         case int n when (n > 25 && n <= 50):
-          lifespanFromShockDescription = Lifespan.MidLongTerm;
+          lifespan = Lifespan.MidLongTerm;
           break;
         case int n when (n > 1 && n <= 25):
-          lifespanFromShockDescription = Lifespan.LongTerm;
+          lifespan = Lifespan.LongTerm;
           break;
         // A rate of exactly 1 marks shock logging as off rather than a real rate.
         case int n when (n == 1):
-          lifespanFromShockDescription = Lifespan.ShockDisabled;
+          lifespan = Lifespan.ShockDisabled;
           break;
         default:
           throw new ArgumentOutOfRangeException(nameof(datarate));
       }
-      return lifespanFromShockDescription;
+      return lifespan;
     }
 
     /// <summary>

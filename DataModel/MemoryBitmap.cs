@@ -61,10 +61,10 @@ namespace DataModel
             {
               // Pixel index, not a byte offset; the input holds 3 bytes (R, G, B) per pixel, so it
               // must have at least width*height*3 entries.
-              var imageByteOffset = (row * width + col);
-              byte red = imagePixelArray[imageByteOffset * 3 + 0];
-              byte green = imagePixelArray[imageByteOffset * 3 + 1];
-              byte blue = imagePixelArray[imageByteOffset * 3 + 2];
+              var pixelIndex = (row * width + col);
+              byte red = imagePixelArray[pixelIndex * 3 + 0];
+              byte green = imagePixelArray[pixelIndex * 3 + 1];
+              byte blue = imagePixelArray[pixelIndex * 3 + 2];
 
               // Rows are written in reverse so the flipped source and the bottom-up BMP together
               // show upright.

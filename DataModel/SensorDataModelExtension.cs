@@ -200,7 +200,7 @@ namespace DataModel
       var visibleShockEvents = new System.Collections.Generic.List<LogShockEvent>();
       foreach (var item in sensorData.LogfileShockAndAlive)
       {
-        LogShockEvent visibleShaockEvent = new LogShockEvent()
+        LogShockEvent visibleShockEvent = new LogShockEvent()
         {
           timeStamp = item.timeStamp,
           type = item.type,
@@ -209,7 +209,7 @@ namespace DataModel
           z = ShockConverter.GetVisibleShockValue(item.z, limitShockValuesTo16),
           orientationImage = item.orientationImage,
         };
-        visibleShockEvents.Add(visibleShaockEvent);
+        visibleShockEvents.Add(visibleShockEvent);
       }
 
       sensorDataModel.LogfileShockAndAliveEvents = visibleShockEvents;

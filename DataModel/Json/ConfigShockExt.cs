@@ -103,8 +103,8 @@ namespace DataModel.Json
                     {
                         // The top two bits of sensingAxes hold the classification. For example,
                         // 0x80 gives 2, which maps to 2M5, and a value of 0 maps to none.
-                        int d = (_j02Shock.sensingAxes.Value & 0xc0) >> 6;
-                        switch (d)
+                        int classificationBits = (_j02Shock.sensingAxes.Value & 0xc0) >> 6;
+                        switch (classificationBits)
                         {
                             default:
                                 return EN60721Class.ClassificationNone;

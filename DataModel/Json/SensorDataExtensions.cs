@@ -160,8 +160,8 @@ namespace DataModel.Json
          // One event slot per activity period on BelmetecGlog, two on other types, so per-day use
          // is 24 divided by the duration, times 1 or 2; e.g. duration 4 on BelmetecGlog uses 6
          // slots a day.
-         var spaceForDays = (sensorData.SensorType == SensorType.BelmetecGlog ? 1 : 2) * 24.0 / activityDuration;
-         var actualDaysUntilFull = maxEventItems / spaceForDays;  // days
+         var eventItemsPerDay = (sensorData.SensorType == SensorType.BelmetecGlog ? 1 : 2) * 24.0 / activityDuration;
+         var actualDaysUntilFull = maxEventItems / eventItemsPerDay;  // days
          var actualWeeksUntilFull = actualDaysUntilFull / 7.0; // weeks
          // With 6 slots a day and, say, 840 slots, memory lasts 140 days, so 20 weeks; partial
          // weeks are rounded down.
