@@ -23,7 +23,7 @@ namespace DataModel
     {
       get
       {
-        string fileName = ImageFName(MainOrientation);
+        string fileName = ImageFileName(MainOrientation);
         // Empty string instead of a path when the orientation has no image, so callers need no
         // null check.
         return string.IsNullOrEmpty(fileName) ? string.Empty : "../Resources/" + fileName;
@@ -33,10 +33,10 @@ namespace DataModel
     /// <summary>
     /// Returns null for enum values not listed here.
     /// </summary>
-    public static string ImageFName(Orientation lastOrientation)
+    public static string ImageFileName(Orientation orientation)
     {
       string fileName;
-      switch (lastOrientation)
+      switch (orientation)
       {
         case Orientation.PositiveX:
           fileName = "ActivityPositiveX.png";

@@ -30,7 +30,7 @@ namespace DataModel.Json
         /// A character code is taken only when fallDuration is exactly 83. The mask keeps the low 7
         /// bits, so 0xC1 gives 'A'.
         /// </summary>
-        public static char CloudCostumerId(this ConfigShock j02Shock)
+        public static char CloudCustomerId(this ConfigShock j02Shock)
         {
             if (j02Shock?.tiltInterval != null && j02Shock.fallDuration != null && j02Shock.fallDuration == 83)
                 return (char) (j02Shock.tiltInterval & 0x7F);
