@@ -96,7 +96,7 @@ namespace DataModel
       sensorModelData.IsShockActive = sensorData.Shock.IsShockActive;
       sensorModelData.EN60721Classification = sensorData.Shock.EN60721Classification;
       // Any non-zero class counts as set, so zero must stay the value meaning no classification.
-      sensorModelData.HasEN60721Classification = (uint)sensorData.Shock.EN60721Classification != 0;
+      sensorModelData.HasEN60721Classification = sensorData.Shock.EN60721Classification != EN60721Class.ClassificationNone;
       sensorModelData.PowerDown = sensorData.Shock.PowerDown;
       sensorModelData.CloudCustomerId = sensorData.Shock.CloudCustomerId;
     }

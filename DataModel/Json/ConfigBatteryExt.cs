@@ -34,7 +34,7 @@ namespace DataModel.Json
             /// A used capacity of 999999.9 or more counts as exhausted, and so does a missing
             /// record, so callers treat an absent battery as down.
             /// </summary>
-            public bool IsBatteryDown => _j04Battery != null ? _j04Battery.usedCapacity >= 999999.9 : true;
+            public bool IsBatteryDown => _j04Battery != null ? _j04Battery.usedCapacity >= BatteryCapacity.CapacityEmpty : true;
 
             internal ConfigBatteryExt(ConfigBattery j04Battery)
             {

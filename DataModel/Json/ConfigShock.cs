@@ -67,7 +67,7 @@ namespace DataModel.Json
             // keeps the id's low 7 bits, e.g. 0xC5 gives 0x45.
             if (customerId != 0)
             {
-                fallDuration = 83;
+                fallDuration = Globals.ShockFallDurationToUseTiltIntervalAsCloudSetting;
                 tiltInterval = customerId & (char)(ushort)0x7f;
             }
             else

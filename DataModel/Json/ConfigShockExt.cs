@@ -137,7 +137,7 @@ namespace DataModel.Json
                     // The customer ID is present only when fallDuration holds 'S'. It is then read
                     // from the low seven bits of tiltInterval, for example 0xC1 & 0x7F = 0x41,
                     // which is 'A'.
-                    if (_j02Shock?.tiltInterval != null && _j02Shock?.fallDuration != null && _j02Shock?.fallDuration == 'S')
+                    if (_j02Shock?.tiltInterval != null && _j02Shock?.fallDuration != null && _j02Shock?.fallDuration == Globals.ShockFallDurationToUseTiltIntervalAsCloudSetting)
                     {
                         char value = (char)(_j02Shock.tiltInterval & 0x7f);
                         return value.ToString();

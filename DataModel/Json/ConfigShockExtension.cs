@@ -32,7 +32,7 @@ namespace DataModel.Json
         /// </summary>
         public static char CloudCustomerId(this ConfigShock j02Shock)
         {
-            if (j02Shock?.tiltInterval != null && j02Shock.fallDuration != null && j02Shock.fallDuration == 83)
+            if (j02Shock?.tiltInterval != null && j02Shock.fallDuration != null && j02Shock.fallDuration == Globals.ShockFallDurationToUseTiltIntervalAsCloudSetting)
                 return (char) (j02Shock.tiltInterval & 0x7F);
             return '\0';
         }

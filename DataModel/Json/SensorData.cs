@@ -423,7 +423,7 @@ namespace DataModel.Json
         public IConfigExtendedDataExt ExtendedData { get; private set; }
 
         public bool IsInDeliveryCondition => Info.SystemGuidD
-            .Equals("00000000-0000-0000-0000-000000000000", System.StringComparison.OrdinalIgnoreCase);
+            .Equals(Globals.EmptyGuidD, System.StringComparison.OrdinalIgnoreCase);
 
         public bool HasLogFileInfo => LogFileInfo != null && LogFileInfo.IsValid;
 
