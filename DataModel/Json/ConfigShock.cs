@@ -68,7 +68,7 @@ namespace DataModel.Json
             if (customerId != 0)
             {
                 fallDuration = Globals.ShockFallDurationToUseTiltIntervalAsCloudSetting;
-                tiltInterval = customerId & (char)(ushort)0x7f;
+                tiltInterval = customerId & 0x7f;
             }
             else
             {

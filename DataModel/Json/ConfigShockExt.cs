@@ -139,8 +139,7 @@ namespace DataModel.Json
                     // which is 'A'.
                     if (_j02Shock?.tiltInterval != null && _j02Shock?.fallDuration != null && _j02Shock?.fallDuration == Globals.ShockFallDurationToUseTiltIntervalAsCloudSetting)
                     {
-                        char value = (char)(_j02Shock.tiltInterval & 0x7f);
-                        return value.ToString();
+                        return ((char)(_j02Shock.tiltInterval & 0x7f)).ToString();
                     }
                     return string.Empty;
                 }

@@ -20,12 +20,10 @@ namespace DataModel.Json
             {
                 isAmbiguousTime = true;
             }
-            double baseUtcOffsetMinutes = timeZoneInfo.BaseUtcOffset.TotalMinutes;
-            shiftMinutesTimeZone = (int)baseUtcOffsetMinutes;
-            double utcOffsetMinutes = timeZoneInfo.GetUtcOffset(dateTime).TotalMinutes;
+            shiftMinutesTimeZone = (int)timeZoneInfo.BaseUtcOffset.TotalMinutes;
             // This is the daylight-saving part alone. For example, an offset of +120 with a base
             // of +60 gives 60.
-            shiftMinutesDaylightSaving = (int?) (utcOffsetMinutes - (int?)shiftMinutesTimeZone);
+            shiftMinutesDaylightSaving = (int?) (timeZoneInfo.GetUtcOffset(dateTime).TotalMinutes - shiftMinutesTimeZone);
         }
 
     }

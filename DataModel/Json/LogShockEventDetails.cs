@@ -26,11 +26,11 @@ namespace DataModel.Json
             peakIndex = eventDetail.Index;
             value = eventDetail.Value;
             timeStamp = eventDetail.Time;
-            // The "as" cast gives null when the returned sequence is not a List<double>, so x, y
-            // and z may be null. Equals, GetHashCode and ToString all accept null lists.
-            x = eventDetail.GetShockXValues(GlogShock.ScaleIndex) as List<double>;
-            y = eventDetail.GetShockYValues(GlogShock.ScaleIndex) as List<double>;
-            z = eventDetail.GetShockZValues(GlogShock.ScaleIndex) as List<double>;
+            // x, y and z read from JSON may be null; Equals, GetHashCode and ToString all accept
+            // null lists.
+            x = eventDetail.GetShockXValues(GlogShock.ScaleIndex);
+            y = eventDetail.GetShockYValues(GlogShock.ScaleIndex);
+            z = eventDetail.GetShockZValues(GlogShock.ScaleIndex);
         }
 
         #region IEquatable members
