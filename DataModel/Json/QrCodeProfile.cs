@@ -69,25 +69,25 @@ namespace DataModel.Json
         /// </summary>
         public static QrCodeProfile Deserialize(this string json, IMd5Algorithm md5Algorithm)
         {
-            var QrProfile = json.Deserialize<QrCodeProfile>();
+            var qrCodeProfile = json.Deserialize<QrCodeProfile>();
 
             // Rejects null JSON results and missing fields before decoding, so the steps below
             // never see null.
-            if (QrProfile?.Type == null || QrProfile.Content == null || QrProfile.Check == null)
+            if (qrCodeProfile?.Type == null || qrCodeProfile.Content == null || qrCodeProfile.Check == null)
                 throw new Exception("No valid QR code");
 
             // Throws FormatException when Content is not valid base64.
-            var payloadBytes = Convert.FromBase64String(QrProfile.Content);
+            var payloadBytes = Convert.FromBase64String(qrCodeProfile.Content);
             var check        = md5Algorithm.ComputeMagicNumber(payloadBytes);
             // Compared as a case-sensitive ordinal string, so Check must match the computed magic
             // number character for character.
-            if (check != QrProfile.Check) throw new Exception("QR code has invalid hash value");
+            if (check != qrCodeProfile.Check) throw new Exception("QR code has invalid hash value");
 
             // Set only after validation, so a returned profile always carries bytes that match its
             // Check.
-            QrProfile.PayloadBytes = payloadBytes;
+            qrCodeProfile.PayloadBytes = payloadBytes;
 
-            return QrProfile;
+            return qrCodeProfile;
         }
     }
 }
