@@ -2,7 +2,6 @@ namespace EldaDor
 {
     using CommunityToolkit.Mvvm.DependencyInjection;
     using CommonExtension;
-    using DataModel.Interfaces;
     using EldaDor.Helpers;
     using EldaDor.Interfaces;
     using EldaDor.Jobs;

@@ -1,4 +1,3 @@
-using DataModel.Interfaces;
 using GalaSoft.MvvmLight.Ioc;
 using EldaDor.Helpers;
 using EldaDor.Interfaces;

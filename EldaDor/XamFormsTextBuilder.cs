@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices.ComTypes;
 using Language;
-using DataModel.Interfaces;
+using EldaDor.Interfaces;
 using DataModel.Ble;
 using DataModel.Glog;
 

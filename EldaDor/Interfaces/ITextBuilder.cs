@@ -1,6 +1,6 @@
 using DataModel.Ble;
 
-namespace DataModel.Interfaces
+namespace EldaDor.Interfaces
 {
     public interface ITextBuilder
     {

@@ -3,7 +3,6 @@ using System.Linq;
 using DataModel;
 using DataModel.Enums;
 using DataModel.Extension;
-using DataModel.Interfaces;
 using DataModel.Json;
 using EldaDor.Interfaces;
 using EldaDor.ViewModels.Items;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using DataModel.Ble;
-using DataModel.Interfaces;
+using EldaDor.Interfaces;
 using EldaDor.Pages.Popup;
 using Logging;
 using Rg.Plugins.Popup.Services;

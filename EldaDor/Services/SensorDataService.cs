@@ -52,7 +52,7 @@ namespace EldaDor.Services
                 {
                     this.LogInfo("HandleNewGlogSensorData() => Show item in delivery condition [SensorId:" +
                                glogSensorData.SensorId + "]...");
-                    var batteryState = App.GetService<DataModel.Interfaces.ITextBuilder>().BatteryStatus(glogSensorData.UsedCapacity);
+                    var batteryState = App.GetService<ITextBuilder>().BatteryStatus(glogSensorData.UsedCapacity);
                     App.GetService<AppShellViewModel>().OpenSensorDetailsPage(glogSensorData.SensorId, batteryState);
                     return;
                 }

@@ -12,7 +12,7 @@ using DataModel;
 using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using DataModel.Interfaces;
+using EldaDor.Interfaces;
 using Xamarin.Essentials;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;

@@ -11,7 +11,6 @@ using EldaDor.ViewModels.Items;
 using Xamarin.Forms;
 using DataModel;
 using DataModel.Ble;
-using DataModel.Interfaces;
 using EldaDor.Helpers;
 
 namespace EldaDor.ViewModels.Pages

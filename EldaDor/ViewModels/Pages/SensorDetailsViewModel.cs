@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DataModel;
 using DataModel.Enums;
-using DataModel.Interfaces;
 using EldaDor.Helpers;
 using EldaDor.Interfaces;
 using EldaDor.Models;

@@ -2,7 +2,7 @@ using DataModel;
 using DataModel.Ble;
 using DataModel.Enums;
 using DataModel.Extension;
-using DataModel.Interfaces;
+using EldaDor.Interfaces;
 using EldaDor.Helpers;
 using EldaDor.Models;
 using EldaDor.Pages.Modeless;
