@@ -5,7 +5,7 @@ namespace EldaDor.Interfaces
 {
     public interface ICloudService
     {
-        Task<bool> WebDavServerUploadFileAsync(WebDavSession webDavSession, string cloudFolder, string remoteFName, ICloudUploadData historyRecord, byte[] glogPayload);
+        Task<bool> WebDavServerUploadFileAsync(WebDavSession webDavSession, string cloudFolder, string remoteFName, ICloudUploadData cloudUploadData, byte[] glogPayload);
         bool CloudUploadJobRunning { get; set; }
     }
 }

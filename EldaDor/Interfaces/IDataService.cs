@@ -16,7 +16,7 @@ namespace EldaDor.Interfaces
         event SelectedHistoryRecordVmChangedDelegate SelectedHistoryRecordVmChanged;
         HistoryRecordViewModel SelectedHistoryRecordVm { get; set; }
         ObservableCollection<HistoryRecordViewModel> HistoryRecordVms { get; }
-        void DeleteRecord(HistoryRecordViewModel historyRecord);
+        void DeleteRecord(HistoryRecordViewModel historyRecordVm);
         HistoryRecordViewModel FindRecord(string sensorId);
         GlogSensorModel GetRecordGlogSensorModel(SensorType sensorType, string guidD);
         string BuildRecordGlogFile(SensorType sensorType, string guidD);

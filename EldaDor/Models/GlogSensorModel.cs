@@ -153,8 +153,8 @@ public class GlogSensorModel : ISensorDataModel, IStartStopTimestamp
         SetConfigurationProperties();
     }
 
-    internal GlogSensorModel(string sensorType, byte[] ndefRecordPayload)
-        : this(SensorTypes.GetSensorTypeFromRecordTypeString(sensorType), ndefRecordPayload)
+    internal GlogSensorModel(string recordType, byte[] ndefRecordPayload)
+        : this(SensorTypes.GetSensorTypeFromRecordTypeString(recordType), ndefRecordPayload)
     {
     }
 

@@ -61,7 +61,7 @@ namespace EldaDor.Services
         /// <summary>
         /// Reading logger data failed
         /// </summary>
-        private void BleGattRxTxOnFailure(GattRxTxReadResult gattRxTxWriteResult)
+        private void BleGattRxTxOnFailure(GattRxTxReadResult gattRxTxReadResult)
         {
             // Any read failure is reported to listeners as a transmit timeout, whatever the read
             // result was.

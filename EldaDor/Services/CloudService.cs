@@ -21,7 +21,7 @@ namespace EldaDor.Services
     {
         #region ICloudService
 
-        public async Task<bool> WebDavServerUploadFileAsync(WebDavSession webDavSession, string cloudFolder, string remoteFName, ICloudUploadData historyRecord, byte[] glogPayload)
+        public async Task<bool> WebDavServerUploadFileAsync(WebDavSession webDavSession, string cloudFolder, string remoteFName, ICloudUploadData cloudUploadData, byte[] glogPayload)
         {
             try
             {
@@ -38,7 +38,7 @@ namespace EldaDor.Services
                 var tempUrl = $"{cloudUrl}-temp";
 
                 // ...and do upload as temp-file
-                using (var memStream = GlogCloudStream(historyRecord, glogPayload))
+                using (var memStream = GlogCloudStream(cloudUploadData, glogPayload))
                 {
                     // The file is uploaded under a "-temp" name first, so a partly written upload
                     // never sits under the final name.

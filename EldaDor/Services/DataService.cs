@@ -48,9 +48,9 @@ namespace EldaDor.Services
 
         public ObservableCollection<HistoryRecordViewModel> HistoryRecordVms => _historyItems.HistoryRecordVms;
 
-        public void DeleteRecord(HistoryRecordViewModel historyRecord)
+        public void DeleteRecord(HistoryRecordViewModel historyRecordVm)
         {
-            _historyItems.Delete(historyRecord);
+            _historyItems.Delete(historyRecordVm);
         }
 
         /// <summary>

@@ -187,10 +187,10 @@ namespace EldaDor.ViewModels.Pages
         /// Events are subscribed before Start(), so early progress or finish events cannot be
         /// missed.
         /// </summary>
-        protected void SetBluetoothBaseWriter(IBluetoothBaseWriter bluetoothDataWriter)
+        protected void SetBluetoothBaseWriter(IBluetoothBaseWriter bluetoothBaseWriter)
         {
-            MonitorClassMemoryUsage(new WeakReference(bluetoothDataWriter, true));
-            _bluetoothBaseWriter = bluetoothDataWriter;
+            MonitorClassMemoryUsage(new WeakReference(bluetoothBaseWriter, true));
+            _bluetoothBaseWriter = bluetoothBaseWriter;
             _bluetoothBaseWriter.ActivityIndicator += OnBluetoothWriterActivity;
             _bluetoothBaseWriter.ActivityFinished += OnBluetoothActivityFinished;
 
