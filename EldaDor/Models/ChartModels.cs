@@ -131,9 +131,9 @@ public class ChartDataModel
             // An item out of order cuts the page short.
             return new ChartData(
                 _chartItemList.Items
-                .SkipWhile(chartData => chartData.Timestamp < ChartStartTimestamp)
-                .TakeWhile(chartData => chartData.Timestamp < ChartEndTimestamp)
-                .Select(chartData => new ChartItem(chartData.Timestamp, chartData.y))
+                .SkipWhile(chartItem => chartItem.Timestamp < ChartStartTimestamp)
+                .TakeWhile(chartItem => chartItem.Timestamp < ChartEndTimestamp)
+                .Select(chartItem => new ChartItem(chartItem.Timestamp, chartItem.y))
                 .ToArray(),
                 _chartItemList.MinY,
                 _chartItemList.MaxY

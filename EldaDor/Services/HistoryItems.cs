@@ -212,7 +212,7 @@ namespace EldaDor.Services
                     // Raised once for all guidDs, including ones that match no record.
                     Device.BeginInvokeOnMainThread(() => { DataChanged?.Invoke(guidDs, geoLocation.ToString()); });
 
-                    var withCloudConnection = false;
+                    var needReupload = false;
                     foreach (var guidD in guidDs)
                     {
                         var historyRecordVm = HistoryRecordVms.FirstOrDefault(record => record.GuidD == guidD);
@@ -238,11 +238,11 @@ namespace EldaDor.Services
                             }
                         );
 
-                        withCloudConnection = true;
+                        needReupload = true;
                     }
 
                     // The upload job runs only if at least one GuidD matched a record.
-                    if (!withCloudConnection)
+                    if (!needReupload)
                     {
                         return;
                     }

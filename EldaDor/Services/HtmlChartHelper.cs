@@ -48,30 +48,30 @@ namespace EldaDor.Services
         /// </summary>
         internal static string GetHtmlWithChartConfig(string chartJsBundle, string chartConfig)
         {
-            var strGet = new StringBuilder();
+            var html = new StringBuilder();
             
-            strGet.Append("<html style='width:97%;height:100%;background-color:#F7F8F9;'>");
-            strGet.Append("<head>");
-            strGet.Append("<meta name='viewport' content='width=device-width,initial-scale=1,maximum-scale=1'/>");
+            html.Append("<html style='width:97%;height:100%;background-color:#F7F8F9;'>");
+            html.Append("<head>");
+            html.Append("<meta name='viewport' content='width=device-width,initial-scale=1,maximum-scale=1'/>");
                 
-            strGet.Append("<script>" + chartJsBundle + "</script>");
+            html.Append("<script>" + chartJsBundle + "</script>");
             
-            strGet.Append("</head>");
+            html.Append("</head>");
 
-            strGet.Append("<body style='width:100%;height:100%;'>");
+            html.Append("<body style='width:100%;height:100%;'>");
 
             // Offsetting by 49% and translating back by 49% centres the container while leaving a
             // small margin.
-            strGet.Append("  <div id='chart-container' style='width:98%;height:98%;position:absolute;right:49%;bottom:49%;transform:translate(49%,49%);'>");
-            strGet.Append("    <canvas id='chart' style='background-color:#F7F8F9;'/>");
-            strGet.Append("  </div>");
+            html.Append("  <div id='chart-container' style='width:98%;height:98%;position:absolute;right:49%;bottom:49%;transform:translate(49%,49%);'>");
+            html.Append("    <canvas id='chart' style='background-color:#F7F8F9;'/>");
+            html.Append("  </div>");
 
-            strGet.Append("  <script>" + chartConfig + "</script>");
+            html.Append("  <script>" + chartConfig + "</script>");
             
-            strGet.Append("</body>");
-            strGet.Append("</html>");
+            html.Append("</body>");
+            html.Append("</html>");
 
-            return strGet.ToString();
+            return html.ToString();
         }
 
         /// <summary>
@@ -80,46 +80,46 @@ namespace EldaDor.Services
         /// </summary>
         internal static string GetChartScript(string chartConfig)
         {
-            var strGet = new StringBuilder();
+            var script = new StringBuilder();
 
-            strGet.Append("var config = " + chartConfig + ";");
+            script.Append("var config = " + chartConfig + ";");
 
-            strGet.Append("window.onload = function() {");
-            strGet.Append("  var canvasContext = document.getElementById('chart').getContext('2d');");
-            strGet.Append("  new Chart(canvasContext, config);");
-            strGet.Append("};");
+            script.Append("window.onload = function() {");
+            script.Append("  var canvasContext = document.getElementById('chart').getContext('2d');");
+            script.Append("  new Chart(canvasContext, config);");
+            script.Append("};");
 
-            return strGet.ToString();
+            return script.ToString();
         }
 
         internal static string BuildHtmlMessage(string message)
         {
-            var strGet = new StringBuilder();
+            var html = new StringBuilder();
             
-            strGet.Append("<html style='width:97%;height:100%;background-color:#F7F8F9;'>");
-            strGet.Append("<head>");
-            strGet.Append("<meta name='viewport' content='width=device-width,initial-scale=1,maximum-scale=1'/>");
+            html.Append("<html style='width:97%;height:100%;background-color:#F7F8F9;'>");
+            html.Append("<head>");
+            html.Append("<meta name='viewport' content='width=device-width,initial-scale=1,maximum-scale=1'/>");
             
-            strGet.Append("<style>");
-            strGet.Append("    html, body {");
-            strGet.Append(string.Format("      width:100%;height:100%;background-color:#F7F8F9;font-size:{0};color:{1};", FontSize, FontColor));
-            strGet.Append("      font-family:-apple-system,'San Francisco','Helvetica Neue',Helvetica,'Lucida Grande',");
-            strGet.Append("'Droid Sans',Roboto,'Segoe UI',Arial,sans-serif;");
-            strGet.Append("    }");
-            strGet.Append("    .container {");
-            strGet.Append("        position:absolute;right:50%;bottom:50%;transform:translate(50%,50%);");
-            strGet.Append("    }");
-            strGet.Append("</style>");
+            html.Append("<style>");
+            html.Append("    html, body {");
+            html.Append(string.Format("      width:100%;height:100%;background-color:#F7F8F9;font-size:{0};color:{1};", FontSize, FontColor));
+            html.Append("      font-family:-apple-system,'San Francisco','Helvetica Neue',Helvetica,'Lucida Grande',");
+            html.Append("'Droid Sans',Roboto,'Segoe UI',Arial,sans-serif;");
+            html.Append("    }");
+            html.Append("    .container {");
+            html.Append("        position:absolute;right:50%;bottom:50%;transform:translate(50%,50%);");
+            html.Append("    }");
+            html.Append("</style>");
             
-            strGet.Append("</head>");
+            html.Append("</head>");
 
-            strGet.Append("<body style='width:100%;height:100%;'>");
+            html.Append("<body style='width:100%;height:100%;'>");
             // The message is inserted as raw HTML without escaping.
-            strGet.Append("    <div class='container'><span>" + message + "</span></div>");
-            strGet.Append("</body>");
-            strGet.Append("</html>");
+            html.Append("    <div class='container'><span>" + message + "</span></div>");
+            html.Append("</body>");
+            html.Append("</html>");
 
-            return strGet.ToString();
+            return html.ToString();
         }
 
         /// <summary>

@@ -94,8 +94,8 @@ namespace EldaDor.Services
             try
             {
                 // The details chart has no time window; its x labels come from dataX alone.
-                var htmlChartShock = new HtmlChartShockDetails(ColorLine, ColorFont, _chartLineWidth);
-                var configString = htmlChartShock.GetChartConfig(dataX, dataY, dataZ);
+                var htmlChartShockDetails = new HtmlChartShockDetails(ColorLine, ColorFont, _chartLineWidth);
+                var configString = htmlChartShockDetails.GetChartConfig(dataX, dataY, dataZ);
                 return HtmlChartHelper.GetHtmlWithChartConfig(_chartJsBundle, HtmlChartHelper.GetChartScript(configString));
             }
             catch (Exception ex)

@@ -107,27 +107,27 @@ namespace EldaDor.Services
             var barHeight = HtmlChartHelper.Distance(temperatureLower, temperatureUpper);
             var shiftedTemperatureLower = HtmlChartHelper.Shift(offset, temperatureLower);
             var shiftedTemperatureUpper = HtmlChartHelper.Shift(offset, temperatureUpper);
-            var data0 = new List<ChartItem>();
-            var data1 = new List<ChartItem>();
-            var data2 = new List<ChartItem>();
-            var data3 = new List<ChartItem>();
+            var baseData = new List<ChartItem>();
+            var belowLowerData = new List<ChartItem>();
+            var bandData = new List<ChartItem>();
+            var aboveUpperData = new List<ChartItem>();
 
             // The four lists stay index-aligned, with one point per reading at the same timestamp.
             foreach (var dataItem in dataTemperature.ToList())
             {
                 var dataItemValue = HtmlChartHelper.Shift(offset, dataItem.y);
-                data0.Add(new ChartItem(dataItem.Timestamp, (dataItemValue < shiftedTemperatureLower ? dataItemValue : shiftedTemperatureLower)));
-                data1.Add(new ChartItem(dataItem.Timestamp, (dataItemValue < shiftedTemperatureLower ? shiftedTemperatureLower - dataItemValue : 0)));
-                data2.Add(new ChartItem(dataItem.Timestamp, barHeight));
-                data3.Add(new ChartItem(dataItem.Timestamp, (dataItemValue > shiftedTemperatureUpper ? dataItemValue - shiftedTemperatureUpper : 0)));
+                baseData.Add(new ChartItem(dataItem.Timestamp, (dataItemValue < shiftedTemperatureLower ? dataItemValue : shiftedTemperatureLower)));
+                belowLowerData.Add(new ChartItem(dataItem.Timestamp, (dataItemValue < shiftedTemperatureLower ? shiftedTemperatureLower - dataItemValue : 0)));
+                bandData.Add(new ChartItem(dataItem.Timestamp, barHeight));
+                aboveUpperData.Add(new ChartItem(dataItem.Timestamp, (dataItemValue > shiftedTemperatureUpper ? dataItemValue - shiftedTemperatureUpper : 0)));
             }
 
             // The segment order is base, blue, band, red. Reordering these calls changes the
             // stacking.
-            datasets.Add(GetTemperatureDataSet(data0.ToArray(), _colorInvisible, _colorInvisible, false));
-            datasets.Add(GetTemperatureDataSet(data1.ToArray(), _colorBlue, _colorLine, "top"));
-            datasets.Add(GetTemperatureDataSet(data2.ToArray(), _colorInvisible, _colorInvisible, false));
-            datasets.Add(GetTemperatureDataSet(data3.ToArray(), _colorRed, _colorLine, "bottom"));
+            datasets.Add(GetTemperatureDataSet(baseData.ToArray(), _colorInvisible, _colorInvisible, false));
+            datasets.Add(GetTemperatureDataSet(belowLowerData.ToArray(), _colorBlue, _colorLine, "top"));
+            datasets.Add(GetTemperatureDataSet(bandData.ToArray(), _colorInvisible, _colorInvisible, false));
+            datasets.Add(GetTemperatureDataSet(aboveUpperData.ToArray(), _colorRed, _colorLine, "bottom"));
 
             return new
             {

@@ -102,10 +102,10 @@ namespace EldaDor.Services
 
             // Writes a single record that reuses the tag's TNF and type and keeps its capacity.
             // Success is reported from OnMessagePublished, not here.
-            var tagInfos = new List<NfcRecordInfo>
+            var recordInfos = new List<NfcRecordInfo>
                 { new(tagInfo.Records[0].NdefTnf, tagInfo.Records[0].NdefType,
                         SensorDataPayload.GetConfigurationPayloadBytes(configuration)) };
-            CrossNfc.Current.PublishMessage(new NfcTagInfo(tagInfos, tagInfo.Capacity));
+            CrossNfc.Current.PublishMessage(new NfcTagInfo(recordInfos, tagInfo.Capacity));
         }
 
         private static void StopNfcScan()

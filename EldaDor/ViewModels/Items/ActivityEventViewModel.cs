@@ -16,18 +16,18 @@ namespace EldaDor.ViewModels.Items
         {
             Timestamp = timestamp.ToLocalTimeCurrentCultureString();
 
-            var analyse = MaxAxis(x, y, z);
+            var maxAxis = MaxAxis(x, y, z);
 
             X = $"{x:0.00} g";
-            TextColorX = analyse == Maximum.AxisX
+            TextColorX = maxAxis == Maximum.AxisX
                ? (Color)Application.Current.Resources["CommonBlueColor"]
                : (Color)Application.Current.Resources["CommonTextColor"];
             Y = $"{y:0.00} g";
-            TextColorY = analyse == Maximum.AxisY
+            TextColorY = maxAxis == Maximum.AxisY
                ? (Color)Application.Current.Resources["CommonBlueColor"]
                : (Color)Application.Current.Resources["CommonTextColor"];
             Z = $"{z:0.00} g";
-            TextColorZ = analyse == Maximum.AxisZ
+            TextColorZ = maxAxis == Maximum.AxisZ
                ? (Color)Application.Current.Resources["CommonBlueColor"]
                : (Color)Application.Current.Resources["CommonTextColor"];
 
@@ -50,9 +50,9 @@ namespace EldaDor.ViewModels.Items
             var values = new[] { Math.Abs(x), Math.Abs(y), Math.Abs(z) };
             // Compares absolute values, so -2.5 g outranks 1.8 g; on a tie the first axis in x, y,
             // z order wins.
-            var max = values.ToList().IndexOf(values.Max());
+            var maxIndex = values.ToList().IndexOf(values.Max());
 
-            return max switch
+            return maxIndex switch
             {
                 0 => Maximum.AxisX,
                 1 => Maximum.AxisY,

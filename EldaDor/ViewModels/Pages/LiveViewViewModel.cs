@@ -270,10 +270,10 @@ namespace EldaDor.ViewModels.Pages
         {
             // Only the app's own App class can watch memory, so under any other Application
             // nothing is monitored.
-            if (!(Application.Current is App apps))
+            if (!(Application.Current is App app))
                 return;
 
-            apps.MonitorClassMemoryUsage(weakReference);
+            app.MonitorClassMemoryUsage(weakReference);
         }
     }
 }

@@ -158,10 +158,10 @@ namespace EldaDor.ViewModels.Pages
 
         private static void MonitorClassMemoryUsage(WeakReference weakReference)
         {
-            if (!(Application.Current is App apps))
+            if (!(Application.Current is App app))
                 return;
 
-            apps.MonitorClassMemoryUsage(weakReference);
+            app.MonitorClassMemoryUsage(weakReference);
         }
 
 

@@ -400,13 +400,13 @@ namespace EldaDor.ViewModels.Pages
                             }
                             if (errorIDs.Any())
                             {
-                                string id = string.Join(", ", errorIDs);
+                                string ids = string.Join(", ", errorIDs);
                                 // The message format chosen depends on whether one or several
                                 // sensors failed; both take the comma-joined IDs.
                                 string message = (errorIDs.Count == 1
                                         ? Language.Strings.NoValidDataFromOneSensorReceived
                                         : Language.Strings.NoValidDataFromSeveralSensorsReceived);
-                                AlertMessage.ShowErrorDialog(string.Format(message, id));
+                                AlertMessage.ShowErrorDialog(string.Format(message, ids));
                             }
                             else
                             {
