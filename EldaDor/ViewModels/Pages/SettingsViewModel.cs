@@ -155,7 +155,7 @@ namespace EldaDor.ViewModels.Pages
                     UpdateNfcStatus();
                     // The location check finishes asynchronously through ContinueWith, so IsBusy
                     // may already be false before its message is set.
-                    GetLocationPermissionStatusMessage();
+                    UpdateLocationPermissionStatus();
                 }
                 catch (Exception ex)
                 {
@@ -253,7 +253,7 @@ namespace EldaDor.ViewModels.Pages
 
         #region Location
 
-        private void GetLocationPermissionStatusMessage()
+        private void UpdateLocationPermissionStatus()
         {
             // When the setting hides the location section, the permission is not queried and the
             // message keeps its last value.
