@@ -55,8 +55,7 @@ namespace EldaDor.Services
                 if (result)
                 {
                     //Add usage data to the database
-                    var dataService = App.GetService<IDataService>();
-                    dataService.InsertUsage(this._sensorType, this._sensorData);
+                    App.GetService<IDataService>().InsertUsage(this._sensorType, this._sensorData);
                 }
 
                 writeResult = result ? GattRxTxWriteResult.Success : GattRxTxWriteResult.WriteProfile;

@@ -95,9 +95,7 @@ namespace EldaDor.Services
             var uploadWriter = new UploadWriter(new Md5HashAlgorithm());
             uploadWriter.WriteData(glogUpload, glogPayload, SensorTypes.GetRecordTypeAsByteArray(cloudUploadData.SensorType));
 
-            var payloadBytes = uploadWriter.FullByteBuffer();
-
-            return new MemoryStream(payloadBytes);
+            return new MemoryStream(uploadWriter.FullByteBuffer());
         }
 
         #endregion

@@ -125,8 +125,7 @@ namespace EldaDor.ViewModels.Pages
             var error = 0; // 0=OK, 1=FeatureNotSupported, 2=Other
             try
             {
-                var platform = DeviceInfo.Platform;
-                var platformString = platform.ToString();
+                var platformString = DeviceInfo.Platform.ToString();
                 var message = new EmailMessage
                 {
                     To = new List<string>

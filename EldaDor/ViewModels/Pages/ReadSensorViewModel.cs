@@ -151,8 +151,7 @@ namespace EldaDor.ViewModels.Pages
             // on screen.
             await PopupNavigation.Instance.PushAsync(_scanBlePopupPage);
 
-            var vm = App.GetService<ScanBleViewModel>();
-            vm.StartScan();
+            App.GetService<ScanBleViewModel>().StartScan();
         }
 
 
