@@ -21,7 +21,7 @@ namespace EldaDor.Services
             // the first timer running undisposed.
             this.ElapsedHandler = elapsedHandler;
             this._dueTimeInMilliseconds = dueTimeInMilliseconds;
-            this._timer = new System.Threading.Timer(this.OnElapsed, null, dueTimeInMilliseconds, -1);
+            this._timer = new System.Threading.Timer(this.OnElapsed, null, dueTimeInMilliseconds, Timeout.Infinite);
         }
 
         public void StopAndDisposeTimer()
@@ -42,13 +42,13 @@ namespace EldaDor.Services
         /// </summary>
         public void TimerStart()
         {
-            this._timer.Change(this._dueTimeInMilliseconds, -1);
+            this._timer.Change(this._dueTimeInMilliseconds, Timeout.Infinite);
         }
 
         public void TimerStop()
         {
             // Due time -1 suspends the timer without disposing it, so TimerStart can arm it again.
-            this._timer.Change(-1, -1);
+            this._timer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         private void OnElapsed(System.Object sender)

@@ -246,16 +246,16 @@ namespace EldaDor.Services
         /// </summary>
         internal static double? LowerBound(this ChartData data, double? lower) => data == null ? (double?)null : 
                                                                                                   Math.Floor((lower == null ? data.MinY : 
-                                                                                                                              Math.Min(data.MinY, lower.Value - 1)) / 4) * 4;
+                                                                                                                              Math.Min(data.MinY, lower.Value - 1)) / StepSize) * StepSize;
         /// <summary>
         /// Ceils to a multiple of 4 and keeps at least 1 unit above the limit. For example, a
         /// maximum of 25 with a limit of 30 gives 31, which ceils to 32.
         /// </summary>
         internal static double? UpperBound(this ChartData data, double? upper) => data == null ? (double?)null : 
                                                                                                   Math.Ceiling((upper == null ? data.MaxY : 
-                                                                                                                                Math.Max(data.MaxY, upper.Value + 1)) / 4) * 4;
+                                                                                                                                Math.Max(data.MaxY, upper.Value + 1)) / StepSize) * StepSize;
         internal static double? UpperBound(this ChartData data) => data == null ? (double?)null : 
-                                                                                  Math.Ceiling(data.MaxY / 4) * 4;
+                                                                                  Math.Ceiling(data.MaxY / StepSize) * StepSize;
 
         /// <summary>
         /// Returns the amount that lifts a negative bottom to 0. For example, -8 gives 8. Zero,
