@@ -40,8 +40,8 @@ namespace EldaDor.ViewModels.Items
         public BleDeviceLiveViewModel(string sensorId, string customerText, int signalStrength, ExtendedAdvertisementData extendedData)
             : base(sensorId, customerText, signalStrength)
         {
-            // The shown code never checks the extended data for null here, unlike the search view
-            // model, so callers pass a non-null value.
+            // The extended data is not checked for null here, unlike in the search view model, so
+            // callers pass a non-null value.
             Temperature = extendedData.Temperature;
             Humidity = extendedData.Humidity;
             RemainingBatteryLevel = extendedData.RemainingBatteryLevelInPercent;
