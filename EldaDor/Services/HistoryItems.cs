@@ -39,9 +39,9 @@ namespace EldaDor.Services
         {
             _lock = new object();
 
-            var fileName = fileHelper.GetDatabasePath("belmetec-glog-v2.db");
-            var createIfNotExisting = !fileHelper.FileExists(fileName);
-            _database = new HistoryDatabase(fileName, createIfNotExisting);
+            var databasePath = fileHelper.GetDatabasePath("belmetec-glog-v2.db");
+            var createIfNotExisting = !fileHelper.FileExists(databasePath);
+            _database = new HistoryDatabase(databasePath, createIfNotExisting);
             _datafile = new Datafile(fileHelper);
 
             this.LogInfo("HistoryItems(): QueryListAsync...");
