@@ -56,7 +56,7 @@ namespace EldaDor.Services
                 }
 
                 // Records whose GuidD is the all-zero GUID are never loaded into the list.
-                foreach (var historyRecord in task.Result.Where(historyRecord => !historyRecord.GuidD.Equals("00000000-0000-0000-0000-000000000000")))
+                foreach (var historyRecord in task.Result.Where(historyRecord => !historyRecord.GuidD.Equals(Globals.EmptyGuidD)))
                 {
                     if (historyRecord.SensorType == SensorType.Unknown)
                     {
